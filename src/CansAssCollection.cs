@@ -77,7 +77,7 @@ namespace Formula
 				{
 					if(_parent != null)
 					{
-                    if (_parent is Formula.LastLevel)
+                    if (_parent is LastLevel)
 					{
 						return _parent.path + "\\Formulas.mdb";
 					}
@@ -156,7 +156,7 @@ namespace Formula
                             // Cost_byWeight, Price, Price_byWeight, Unit_ID, BF_Quantity,
                             // BF_byWeight, BF_All, FP_Quantity, FP_byWeight, FP_All, Users, Flags,
                             // BarCode.
-                            Formula.CansAss ca = new Formula.CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
+                            CansAss ca = new CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
                                 dr.GetBoolean(3), dr.GetFloat(4), dr.GetBoolean(5), dr.GetInt32(6), dr.GetFloat(7), 
                                 dr.GetBoolean(8), dr.GetBoolean(9), dr.GetFloat(10), dr.GetBoolean(11), dr.GetBoolean(12), 
                                 dr.GetInt32(13), dr.GetInt32(14), dr[15].ToString());
@@ -173,7 +173,7 @@ namespace Formula
                         {
                             // In the 14-column layout Unit_ID is absent, so 0 is passed for it and
                             // every later index is one lower than in the current layout.
-                            Formula.CansAss ca = new Formula.CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
+                            CansAss ca = new CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
                                 dr.GetBoolean(3), dr.GetFloat(4), dr.GetBoolean(5), 0, dr.GetFloat(6), dr.GetBoolean(7),
                                 dr.GetBoolean(8), dr.GetFloat(9), dr.GetBoolean(10), dr.GetBoolean(11), dr.GetInt32(12),
                                 dr.GetInt32(13));
@@ -198,7 +198,7 @@ namespace Formula
                         dr = globalVariables.GdataAccess.restituisciDataReader(stSql);
                         while (dr.Read())
                         {
-                            Formula.CansAss ca = new Formula.CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
+                            CansAss ca = new CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
                                 dr.GetBoolean(3), dr.GetFloat(4), dr.GetBoolean(5), dr.GetInt32(6), dr.GetFloat(7),
                                 dr.GetBoolean(8), dr.GetBoolean(9), dr.GetFloat(10), dr.GetBoolean(11), dr.GetBoolean(12),
                                 dr.GetInt32(13), dr.GetInt32(14), dr[15].ToString());
@@ -213,7 +213,7 @@ namespace Formula
                     {
                         while (dr.Read())
                         {
-                            Formula.CansAss ca = new Formula.CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
+                            CansAss ca = new CansAss(dr.GetInt32(0), dr.GetInt32(1), dr.GetFloat(2),
                                 dr.GetBoolean(3), dr.GetFloat(4), dr.GetBoolean(5), dr.GetInt32(6), dr.GetFloat(7),
                                 dr.GetBoolean(8), dr.GetBoolean(9), dr.GetFloat(10), dr.GetBoolean(11), dr.GetBoolean(12),
                                 dr.GetInt32(13), dr.GetInt32(14), dr[15].ToString());
@@ -315,7 +315,7 @@ namespace Formula
             // Returns the index of the first match, or -1 if none is found.
             for (int i = 0; i < this.Count; i++)
             {
-                Formula.CansAss ca = this.Items[i];
+                CansAss ca = this.Items[i];
                 if (ca.baseID == pbase_ID && pcan_ID == ca.canID)
                 {
                     return i;
@@ -334,7 +334,7 @@ namespace Formula
         /// </summary>
         protected override object AddNewCore()
         {
-            Formula.CansAss ca = new Formula.CansAss();
+            CansAss ca = new CansAss();
             ca.isDirty = true;
             ca.setNew(true);
             ca.setParent(this);
@@ -370,7 +370,7 @@ namespace Formula
         /// Se pRemuveIfFail == true, rimuove dalla collezione i CansAss non validati.
         /// </summary>
         /// <param name="pRemuveIfFail"></param>
-        public bool validate(bool pRemuveIfFail, Formula.CansCollection pCans, Formula.BasesCollection pBases)
+        public bool validate(bool pRemuveIfFail, CansCollection pCans, BasesCollection pBases)
         {
             bool ris = true;
             bool caValidate = true;
@@ -450,13 +450,13 @@ namespace Formula
         /// Se pRemuveIfFail == true, rimuove dalla collezione i CansAss non validati.
         /// </summary>
         /// <param name="pRemuveIfFail"></param>
-        public bool validate(bool pRemuveIfFail, Formula.CansCollection pCans)
+        public bool validate(bool pRemuveIfFail, CansCollection pCans)
         {
             try
             {
             bool ris = false;
             // Bases are reloaded from the selected database structure before checking.
-            Formula.BasesCollection b = globalVariables.GselectedDbStructure.bases;
+            BasesCollection b = globalVariables.GselectedDbStructure.bases;
             b.loadBases();
             ris = validate(pRemuveIfFail, pCans, b);
             return ris;
@@ -472,13 +472,13 @@ namespace Formula
         /// Se pRemuveIfFail == true, rimuove dalla collezione i CansAss non validati.
         /// </summary>
         /// <param name="pRemuveIfFail"></param>
-        public bool validate(bool pRemuveIfFail, Formula.BasesCollection pBases)
+        public bool validate(bool pRemuveIfFail, BasesCollection pBases)
         {
             try
             {
             bool ris = false;
             // Cans are reloaded from the selected database structure before checking.
-            Formula.CansCollection c = globalVariables.GselectedDbStructure.cans;
+            CansCollection c = globalVariables.GselectedDbStructure.cans;
             c.loadCans();
             ris = validate(pRemuveIfFail, c, pBases);
             return ris;
@@ -496,9 +496,9 @@ namespace Formula
             try
             {
             bool ris = false;
-            Formula.BasesCollection b = globalVariables.GselectedDbStructure.bases;
+            BasesCollection b = globalVariables.GselectedDbStructure.bases;
             b.loadBases();
-            Formula.CansCollection c = globalVariables.GselectedDbStructure.cans;
+            CansCollection c = globalVariables.GselectedDbStructure.cans;
             c.loadCans();
             ris = validate(pRemuveIfFail, c, b);
             return ris;
@@ -511,7 +511,7 @@ namespace Formula
         /// <summary>
         /// Utilizzato per ripristinare una riga cancellata durante un'annullamento di note DU.
         /// </summary>       
-        public void AddUnivoc(Formula.CansAss pCansAss)
+        public void AddUnivoc(CansAss pCansAss)
         {
            
             // Added only when no item with the same canID and baseID is already in the list.

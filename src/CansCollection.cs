@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Data.Common;
 namespace Formula
 {
-    public class CansCollection : BindingList<Formula.Can>
+    public class CansCollection : BindingList<Can>
     {
         #region fields
         string _path;
@@ -140,7 +140,7 @@ namespace Formula
             // does not shift the indices still to visit.
             for (Int32 i = this.Count - 1; i >= 0; i--)
             {
-                Formula.Can tempCan = this.Items[i];
+                Can tempCan = this.Items[i];
                 if (tempCan.isDirty)
                     tempCan.CancelEdit();
             }
@@ -167,7 +167,7 @@ namespace Formula
             Int32 rValue = -1;
             for (Int32 i = 0; i < this.Count; i++)
             {
-                Formula.Can tempCan = this.Items[i];
+                Can tempCan = this.Items[i];
                 if (tempCan.code.Equals(pCod,StringComparison.OrdinalIgnoreCase))
                 {
                     rValue = i;
@@ -186,7 +186,7 @@ namespace Formula
         /// </summary>
         public Can ItemFromID(Int64 pID, out Int32 pPosition)
         {
-            Formula.Can temp = null;
+            Can temp = null;
             pPosition = 0;
             try
             {
@@ -209,7 +209,7 @@ namespace Formula
 
         public Can ItemFromID(Int64 pID)
         {
-            Formula.Can temp = null;
+            Can temp = null;
             try
             {
                 for (int i = 0; i < this.Count; i++)
@@ -234,7 +234,7 @@ namespace Formula
         /// </summary>
         public Can ItemFromCapacityAndbyWeight(float pCapacity,bool byWeight)
         {
-            Formula.Can temp = null;
+            Can temp = null;
             try
             {
                 for (int i = 0; i < this.Count; i++)
@@ -256,7 +256,7 @@ namespace Formula
 
         public Can ItemFromDesc(String pDesc, out Int32 pPosition)
         {
-            Formula.Can temp = null;
+            Can temp = null;
             pPosition = 0;
             try
             {
@@ -280,7 +280,7 @@ namespace Formula
 
         public Can ItemFromCode(String pCode, out Int32 pPosition)
         {
-            Formula.Can temp = null;
+            Can temp = null;
             pPosition = 0;
             try
             {
@@ -304,7 +304,7 @@ namespace Formula
 
         public Can ItemFromCode(String pCode)
         {
-            Formula.Can temp = null;
+            Can temp = null;
             try
             {
                 for (int i = 0; i < this.Count; i++)
@@ -371,7 +371,7 @@ namespace Formula
         /// </summary>
         protected override object AddNewCore()
         {
-            Formula.Can temp = new Formula.Can();
+            Can temp = new Can();
             temp.ID = this.FirstFreeID();
             temp.isDirty = true;
             temp.setNew(true);

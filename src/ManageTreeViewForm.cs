@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using PluginInterface;
-using HERO_Utilities.ProfileUtilities;
 using System.Drawing;
 
 namespace Formula

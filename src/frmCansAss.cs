@@ -73,9 +73,9 @@ namespace Formula
             {
                 txtqta1.SetUnitFormat(new HERO_UnitText.Unit(0, "", "", 1000, 1, 6, false, true));
                 txtqta2.SetUnitFormat(new HERO_UnitText.Unit(0, "", "", 1000, 1, 6, false, true));
-                btnExit.Image = HERO_Utilities.ImageClassList.myImagesList.Images[3];
-                btnSave.Image = HERO_Utilities.ImageClassList.myImagesList.Images[2];
-                btnProcess.Image = HERO_Utilities.ImageClassList.myImagesList.Images[15];
+                btnExit.Image = ImageClassList.myImagesList.Images[3];
+                btnSave.Image = ImageClassList.myImagesList.Images[2];
+                btnProcess.Image = ImageClassList.myImagesList.Images[15];
                 // The can panel stays disabled until a can leaf is selected.
                 EnabledControls(grbCan, false);
                 utPriority.SetUnitFormat(new HERO_UnitText.Unit(1, "", "", 1, 0, 0, false, true));
