@@ -302,7 +302,7 @@ namespace Formula
         {
             if (parent != null)
             {
-                globalVariables.GdataAccess.setDbPath(parent.path);
+                globalVariables.GdataAccess.setDbPath(parent.path + (File.Exists(parent.path + "\\Main.mdb") ? "\\Main.mdb" : "\\Key.mdb"));
 
                 string sql;
                 sql = "SELECT DISTINCTROW SF.* FROM SF WHERE ID=" + this.ID;
@@ -1245,12 +1245,12 @@ namespace Formula
         public void saveAll()
         {
 
-            // The database is removed and the SFi template copied in, so the level is rewritten
-            // from empty.
+            // The database is removed and the SFi template copied in, so the level and its child
+            // rows are rewritten from empty.
             if (File.Exists(this.path + "\\" + "Key.mdb"))
                 File.Delete(this.path + "\\" + "Key.mdb");
 
-            string applicationPath = Environment.CurrentDirectory + "\\" + globalVariables.Settings.stBaseDir;
+            string applicationPath = globalVariables._baseDirectory;
             string baseFile = applicationPath + "\\SFi";
             // Without overwrite, other files already in the folder are kept.
             Utilities.copyDirectory(baseFile, path, false);
@@ -1260,6 +1260,7 @@ namespace Formula
                 globalVariables.GdataAccess.setDbPath(path + "\\" + "Key.mdb");
                 // Everything is saved as new since the database was just recreated.
                 cansAss.saveAllAsNew();
+                nextLevels.save();
         }
         #endregion
     }
@@ -1348,7 +1349,7 @@ namespace Formula
             if (File.Exists(this.path + "\\" + "Formulas.mdb"))
                 File.Delete(this.path + "\\" + "Formulas.mdb");
 
-            string applicationPath = Environment.CurrentDirectory + "\\" + globalVariables.Settings.stBaseDir;
+            string applicationPath = globalVariables._baseDirectory;
             string baseFile = applicationPath + "\\SFi\\SFi";
             Utilities.copyDirectory(baseFile, path, false);
 

@@ -938,8 +938,8 @@ namespace Formula
                     dr.Close();
                     globalVariables.GdataAccess.eseguiNonQuery("ALTER TABLE [Bases] ADD COLUMN [Formula_byWeight] boolean NOT NULL default false");
                 }
-                // The record read from the database is now neither new nor dirty. The originals
-                // are not captured here; BeginEdit still has to take that snapshot.
+                // The record read from the database is now neither new nor dirty, and its values
+                // become the originals.
                 EndEditIntern();
             }
             //chiudo il datareader
@@ -1012,8 +1012,8 @@ namespace Formula
                             sql += " AND ([SF3]=0 or SF3 Is NULL)";
                     }
                     globalVariables.GdataAccess.eseguiNonQuery(sql);
-                    // After a successful write the record is neither new nor dirty. The snapshot
-                    // of originals is not refreshed here.
+                    // After a successful write the record is neither new nor dirty, and its values
+                    // become the originals.
                     EndEditIntern();
                 }
             }
@@ -1279,6 +1279,9 @@ namespace Formula
         public void EndEditIntern()
         { 
             _new= false;
+            _editing = false;
+            // The stored values become the originals that UPDATE and DELETE match.
+            BeginEdit();
             _editing = false;
             _isDirty=false;
         }

@@ -397,6 +397,7 @@ namespace Formula
 		{
 			// One shared connection is opened around the whole batch of saves instead of one per
 			// item.
+			globalVariables.GdataAccess.setDbPath(this.path);
 			globalVariables.GdataAccess.OpenStaticConnection();
 			foreach (Base b in this)
 			{

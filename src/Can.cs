@@ -1218,6 +1218,9 @@ namespace Formula
         {
             _new = false;
             _editing = false;
+            // The stored values become the originals that UPDATE and DELETE match.
+            BeginEdit();
+            _editing = false;
             _isDirty = false;
 
         }

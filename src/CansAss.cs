@@ -1072,6 +1072,9 @@ namespace Formula
             // svaluto la balla di backup
             this._new = false;
             this._editing = false;
+            // The stored values become the originals that UPDATE and DELETE match.
+            BeginEdit();
+            _editing = false;
             this._isDirty = false;
         }
 

@@ -342,6 +342,15 @@ namespace Formula
             return ca;
         }
 
+        /// <summary>
+        /// Deletes the association from the database before it leaves the list.
+        /// </summary>
+        protected override void RemoveItem(int index)
+        {
+            this.Items[index].delete();
+            base.RemoveItem(index);
+        }
+
 
         /// <summary>
         /// With pDeleteFromDB the overridable RemoveItem of this class is called; otherwise only

@@ -150,6 +150,7 @@ namespace Formula
         {
             // One shared connection is held open for the whole loop so that each save does not
             // open its own; it is closed only when every save returns without throwing.
+            globalVariables.GdataAccess.setDbPath(this.path);
             globalVariables.GdataAccess.OpenStaticConnection();
             foreach (Can cur in this)
             {

@@ -750,6 +750,9 @@ namespace Formula
 		public void EndEditIntern() {
 			this._new = false;
 			_editing = false;
+			// The stored values become the originals that UPDATE and DELETE match.
+			BeginEdit();
+			_editing = false;
 			_isDirty = false;
 		}
 		

@@ -230,6 +230,7 @@ namespace Formula
         {
             // One static connection is shared by every save in the loop instead of opening one per
             // component.
+            globalVariables.GdataAccess.setDbPath(this.path);
             globalVariables.GdataAccess.OpenStaticConnection();
 
             foreach (Component componente in this)

@@ -298,7 +298,7 @@ namespace Formula
                         globalVariables.GdataAccess.setDbPath(pDestination + @"\Main.mdb"); 
                     else
                         globalVariables.GdataAccess.setDbPath(pDestination + @"\Key.mdb"); 
-                    globalVariables.GdataAccess.eseguiNonQuery("INSERT INTO SF (ID, Code, Description, Path) VALUES (" + level.ID + ", '" + level.code.Replace("'", "''") + "', '" + level.description.Replace("'", "''") + "', 'SF" + (level.ID) + "');");
+                    level.save();
                     
                     // A level is rewritten from memory only when there is no source database or it
                     // was modified. Otherwise its whole folder is copied from the same relative

@@ -588,11 +588,11 @@ namespace Formula
         public void load(long ID)
         {
             string strSql = "SELECT Formulas.* FROM Formulas WHERE ID=" + ID;
-            // Only a non-null own path switches the database. A null _path leaves whatever
-            // database is currently selected, and this does not fall back to the parent's path.
-            if (_path != null)
+            // Only a non-null path (own, else the parent's) switches the database. A null path
+            // leaves whatever database is currently selected.
+            if (path != null)
             {
-                globalVariables.GdataAccess.setDbPath(_path);
+                globalVariables.GdataAccess.setDbPath(path);
             }
             WithNullDataReader myReader = globalVariables.GdataAccess.restituisciDataReader(strSql);
             if (myReader.Read())

@@ -180,32 +180,31 @@ namespace Formula
             while (oleDataReader.Read())
             {
                 // Fields are read by column position, so the Formulas table must keep this order.
-                // Several fields are fixed to 0 or false rather than read.
                 oFormula = new Formula(
                     (long)oleDataReader.GetInt32(0),
                     oleDataReader[1].ToString(),
                     oleDataReader[2].ToString(),
                     oleDataReader[3].ToString(),
                     oleDataReader[4].ToString(),
-                    0F,
-                    oleDataReader.GetInt64(6, 0), // pBaseID
-                    0F, //pbaseQuantity
-                    false,
-                    0F,
-                    false,
-                    0, //comp_id
-                    0, //comp_next_id
+                    oleDataReader.GetFloat(5, 1),
+                    oleDataReader.GetInt64(6, -1),
+                    oleDataReader.GetFloat(7),
+                    oleDataReader.GetBoolean(8),
+                    oleDataReader.GetFloat(9),
+                    oleDataReader.GetBoolean(10),
+                    oleDataReader.GetInt32(11),
+                    oleDataReader.GetInt32(12),
                     oleDataReader.GetInt32(13),
                     (double)oleDataReader.GetFloat(14), //qta_dic
                     oleDataReader.GetBoolean(15),
                     oleDataReader[16].ToString(),
                     oleDataReader.GetBoolean(17),
-                    0, //comp_father_id
+                    oleDataReader.GetInt32(18),
                     oleDataReader[19].ToString(), //code2
                     oleDataReader[20].ToString(), //barcode
                     oleDataReader[21].ToString(),
-                    oleDataReader.GetInt32(22), //um_id
-                    0, //initial_step
+                    oleDataReader.GetInt32(22),
+                    oleDataReader.GetInt32(23),
                     oleDataReader.GetInt32(24)
                     ,""
                     );

@@ -1445,7 +1445,7 @@ namespace Formula
                globalVariables.GselectedDbStructure.config.load();
                // File.Copy without the overwrite flag throws when the target already exists. The
                // catch below then only closes the connection.
-               File.Copy(Application.StartupPath + "\\Base\\AdvSearch.mdb", globalVariables.GsystemPath + "\\..\\TMP\\" + globalVariables.GstSelectedSystem + "\\" + globalVariables.GselectedDbStructure.config.CompleteDescription() + "\\AdvSearch.mdb");
+               File.Copy(globalVariables._baseDirectory + "\\AdvSearch.mdb", globalVariables.GsystemPath + "\\..\\TMP\\" + globalVariables.GstSelectedSystem + "\\" + globalVariables.GselectedDbStructure.config.CompleteDescription() + "\\AdvSearch.mdb");
                myDataForAdvSearch.setDbPath(globalVariables.GsystemPath + "\\..\\TMP\\" + globalVariables.GstSelectedSystem + "\\" + globalVariables.GselectedDbStructure.config.CompleteDescription() + "\\AdvSearch.mdb");
                myDataForAdvSearch.OpenStaticConnection();
                //CARICO IL MONDO E CREO LA TABELLA AdvSearch SE NON ESISTE
@@ -1476,7 +1476,7 @@ namespace Formula
                mydata = myDataForAdvSearch;
                // The table list is read from the template file under the startup path, not from
                // the working copy.
-               List<string> tableName = RestituisciNomiTabelleAccess(Application.StartupPath + "\\Base\\AdvSearch.mdb");
+               List<string> tableName = RestituisciNomiTabelleAccess(globalVariables._baseDirectory + "\\AdvSearch.mdb");
                for (int i = 0; i < tableName.Count; i++) {
                    if (tableName[i] == "AdvSearch") {
                        hasAllOk = true;

@@ -1,0 +1,2 @@
+-- Cans_Ass, the can associations of a level (Key.mdb and Formulas.mdb).
+CREATE TABLE Cans_Ass (Can_ID int, Base_ID int, Cost double, Cost_byWeight bit NOT NULL DEFAULT 0, Price double, Price_byWeight bit NOT NULL DEFAULT 0, Unit_ID int, BF_Quantity double, BF_byWeight bit NOT NULL DEFAULT 0, BF_All bit NOT NULL DEFAULT 0, FP_Quantity double, FP_byWeight bit NOT NULL DEFAULT 0, FP_All bit NOT NULL DEFAULT 0, Users int, Flags int, BarCode text);

@@ -1,0 +1,241 @@
+// Stand-in for System.Data.OleDb (the Jet/ACE engine) that hands the work to SQLite.
+// The Access SQL is rewritten by AccessSql; parameters are positional, as in OleDb: each "?"
+// (or "@name") takes the next value of Parameters.
+using System;
+using System.Data.Common;
+using System.Globalization;
+using Mono.Data.Sqlite;
+
+namespace System.Data.OleDb
+{
+    public sealed class OleDbCommand : DbCommand
+    {
+        private string commandText = "";
+        private int commandTimeout = 30;
+        private CommandType commandType = CommandType.Text;
+        private OleDbConnection connection;
+        private DbTransaction transaction;
+        private UpdateRowSource updatedRowSource = UpdateRowSource.Both;
+        private bool designTimeVisible = true;
+        private readonly OleDbParameterCollection parameters = new OleDbParameterCollection();
+
+        public OleDbCommand()
+        {
+        }
+
+        public OleDbCommand(string cmdText)
+        {
+            CommandText = cmdText;
+        }
+
+        public OleDbCommand(string cmdText, OleDbConnection connection)
+        {
+            CommandText = cmdText;
+            this.connection = connection;
+        }
+
+        public override string CommandText
+        {
+            get { return commandText; }
+            set { commandText = value ?? ""; }
+        }
+
+        public override int CommandTimeout
+        {
+            get { return commandTimeout; }
+            set { commandTimeout = value; }
+        }
+
+        public override CommandType CommandType
+        {
+            get { return commandType; }
+            set { commandType = value; }
+        }
+
+        public override bool DesignTimeVisible
+        {
+            get { return designTimeVisible; }
+            set { designTimeVisible = value; }
+        }
+
+        public override UpdateRowSource UpdatedRowSource
+        {
+            get { return updatedRowSource; }
+            set { updatedRowSource = value; }
+        }
+
+        public new OleDbConnection Connection
+        {
+            get { return connection; }
+            set { connection = value; }
+        }
+
+        protected override DbConnection DbConnection
+        {
+            get { return connection; }
+            set { connection = (OleDbConnection)value; }
+        }
+
+        public new OleDbParameterCollection Parameters
+        {
+            get { return parameters; }
+        }
+
+        protected override DbParameterCollection DbParameterCollection
+        {
+            get { return parameters; }
+        }
+
+        protected override DbTransaction DbTransaction
+        {
+            get { return transaction; }
+            set { transaction = value; }
+        }
+
+        public override void Cancel()
+        {
+        }
+
+        public override void Prepare()
+        {
+        }
+
+        public new OleDbParameter CreateParameter()
+        {
+            return new OleDbParameter();
+        }
+
+        protected override DbParameter CreateDbParameter()
+        {
+            return CreateParameter();
+        }
+
+        public new OleDbDataReader ExecuteReader()
+        {
+            return ExecuteReader(CommandBehavior.Default);
+        }
+
+        /// <summary>
+        /// With CommandBehavior.CloseConnection, closing the reader closes the connection.
+        /// </summary>
+        public new OleDbDataReader ExecuteReader(CommandBehavior behavior)
+        {
+            SqliteCommand c = CreateSqliteCommand(AccessSql.Translate(commandText), "ExecuteReader");
+            try
+            {
+                return new OleDbDataReader(c.ExecuteReader(), c, connection, behavior, 0);
+            }
+            catch
+            {
+                c.Dispose();
+                throw;
+            }
+        }
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+        {
+            return ExecuteReader(behavior);
+        }
+
+        public override int ExecuteNonQuery()
+        {
+            using (SqliteCommand c = CreateSqliteCommand(AccessSql.Translate(commandText), "ExecuteNonQuery"))
+            {
+                return c.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// Null when there is no row, DBNull.Value when the first column is NULL.
+        /// </summary>
+        public override object ExecuteScalar()
+        {
+            using (OleDbDataReader r = ExecuteReader())
+            {
+                if (r.FieldCount == 0 || !r.Read())
+                    return null;
+                return r.GetValue(0);
+            }
+        }
+
+        /// <summary>
+        /// For the data adapter: a plain one-table SELECT is run with the row's rowid as a hidden
+        /// first column, so that the adapter can later update or delete exactly that row.
+        /// </summary>
+        internal OleDbDataReader ExecuteReaderForFill(out string sourceTable)
+        {
+            AccessSql.Result sql = AccessSql.Translate(commandText);
+            int listStart;
+            sourceTable = AccessSql.SourceTable(sql.Sql, out listStart);
+            if (listStart >= 0)
+            {
+                AccessSql.Result withRowId = new AccessSql.Result();
+                withRowId.Sql = sql.Sql.Substring(0, listStart) + " rowid AS [__oledb_rowid]," + sql.Sql.Substring(listStart);
+                withRowId.ParameterCount = sql.ParameterCount;
+                SqliteCommand c = CreateSqliteCommand(withRowId, "Fill");
+                try
+                {
+                    return new OleDbDataReader(c.ExecuteReader(), c, connection, CommandBehavior.Default, 1);
+                }
+                catch (SqliteException)
+                {
+                    // A view or a table without rowid: read it plainly.
+                    c.Dispose();
+                }
+            }
+            SqliteCommand plain = CreateSqliteCommand(sql, "Fill");
+            try
+            {
+                return new OleDbDataReader(plain.ExecuteReader(), plain, connection, CommandBehavior.Default, 0);
+            }
+            catch
+            {
+                plain.Dispose();
+                throw;
+            }
+        }
+
+        private SqliteCommand CreateSqliteCommand(AccessSql.Result sql, string method)
+        {
+            if (connection == null)
+                throw new InvalidOperationException(method + ": Connection property has not been initialized.");
+            if (connection.State != ConnectionState.Open)
+                throw new InvalidOperationException(method + " requires an open and available Connection. The connection's current state is closed.");
+            if (commandType != CommandType.Text)
+                throw new NotSupportedException("Only CommandType.Text is supported.");
+            if (sql.ParameterCount > parameters.Count)
+                throw new InvalidOperationException("No value given for one or more required parameters.");
+            SqliteCommand c = connection.Inner.CreateCommand();
+            c.CommandText = sql.Sql;
+            for (int i = 0; i < sql.ParameterCount; i++)
+                c.Parameters.Add(new SqliteParameter("@p" + i, ToSqliteValue(parameters[i].Value)));
+            return c;
+        }
+
+        /// <summary>
+        /// The value as SQLite stores it: booleans as 1 or 0, numbers as long or double, dates as
+        /// "yyyy-MM-dd HH:mm:ss" text.
+        /// </summary>
+        internal static object ToSqliteValue(object value)
+        {
+            if (value == null || value is DBNull)
+                return DBNull.Value;
+            if (value is string || value is byte[] || value is long || value is double)
+                return value;
+            if (value is bool)
+                return (bool)value ? 1L : 0L;
+            if (value is float)
+                return double.Parse(((float)value).ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+            if (value is decimal)
+                return (double)(decimal)value;
+            if (value is DateTime)
+                return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            if (value is Enum || value is int || value is short || value is byte || value is sbyte
+                || value is ushort || value is uint || value is ulong)
+                return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            if (value is char[])
+                return new string((char[])value);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+    }
+}
