@@ -508,7 +508,7 @@ namespace Formula
                         {
                            if (pTreeNode.Nodes.Count != 0)
                            {
-                              pTreeNode.Nodes[pTreeNode.Nodes.Count - 1].StateImageIndex = 0;
+                              pTreeView.Nodes[pTreeView.Nodes.Count - 1].StateImageIndex = 0;
                               pTreeView.Nodes[pTreeView.Nodes.Count - 1].ForeColor = System.Drawing.Color.DodgerBlue;
                            }
                            else
@@ -530,9 +530,9 @@ namespace Formula
                      // the bases and their cans.
                      if (pFlagsShow[pLap])
                      {
-                        // Bases go under the last child of pTreeNode if it has one, otherwise
-                        // under the last top-level node.
-                        if (pTreeNode.Nodes.Count != 0)
+                        // Bases go under the level's node: the last child of pTreeNode, or the last
+                        // top-level node when the level is added at the top.
+                        if (pTreeView == null)
                            AddNodeBases(pTreeNode.Nodes[pTreeNode.Nodes.Count - 1], pLevColl[i]);
                         else
                            AddNodeBases(pTreeView.Nodes[pTreeView.Nodes.Count - 1], pLevColl[i]);
@@ -585,8 +585,7 @@ namespace Formula
 
                   }
 
-                  if (plLev.nextLevels[0] is LastLevel)
-                     pLap = 0;
+                  pLap--;
                }
             }
 

@@ -694,10 +694,11 @@ namespace Formula
         {
             try 
             {
-                // These two handlers run SetNodeTag without checking _doUpdateEvent. They also
-                // toggle which quantity group is visible.
+                // These two handlers toggle which quantity group is visible, and like the others
+                // they write the controls back only outside GetNodeTag.
                 grbprod.Visible = !rdbqta.Checked;
-                SetNodeTag(treeView1.SelectedNode);
+                if (_doUpdateEvent)
+                    SetNodeTag(treeView1.SelectedNode);
             }
             catch (System.Exception ee) 
             {
@@ -710,7 +711,8 @@ namespace Formula
             try 
             {
                 grbqta.Visible = !rdbprod.Checked;
-                SetNodeTag(treeView1.SelectedNode);
+                if (_doUpdateEvent)
+                    SetNodeTag(treeView1.SelectedNode);
             }
             catch (System.Exception ee) 
             {
@@ -978,6 +980,7 @@ namespace Formula
             this.chkall2.TabIndex = 35;
             this.chkall2.Text = "Display as Default";
             this.chkall2.UseVisualStyleBackColor = true;
+            this.chkall2.CheckedChanged += new System.EventHandler(this.chkall1_CheckedChanged);
             // 
             // rdbl2
             // 
@@ -992,6 +995,7 @@ namespace Formula
             this.rdbl2.TabStop = true;
             this.rdbl2.Text = "Lt";
             this.rdbl2.UseVisualStyleBackColor = true;
+            this.rdbl2.CheckedChanged += new System.EventHandler(this.rdbl1_CheckedChanged);
             // 
             // rdbw2
             // 
@@ -1004,6 +1008,7 @@ namespace Formula
             this.rdbw2.TabIndex = 17;
             this.rdbw2.Text = "Kg";
             this.rdbw2.UseVisualStyleBackColor = true;
+            this.rdbw2.CheckedChanged += new System.EventHandler(this.rdbw1_CheckedChanged);
             // 
             // txtBarCode
             // 
