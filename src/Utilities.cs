@@ -792,6 +792,10 @@ namespace Formula
                List<RefreshID> OldNewIDcansColl = new List<RefreshID>();
                List<RefreshID> OldNewIDCompColl = new List<RefreshID>();
                for (int i = 0; i < myDBcollection.Count; i++) {
+                   // The pairs of earlier sources keep their codes and new IDs but no longer match
+                   // an old ID, so lookups for this source find only its own pairs.
+                   foreach (RefreshID r in OldNewIDcansColl) r.OldID = -1;
+                   foreach (RefreshID r in OldNewIDCompColl) r.OldID = -1;
                    myDBcollection[i].loadAll();
                    // Only key1 is compared, and only against the first database. A mismatch shows
                    // a message but the merge goes on.
@@ -848,13 +852,14 @@ namespace Formula
                             RefreshID myRes = new RefreshID();
                             myRes.NewID = NewCountComp;
                             myRes.OldID = countComp;
+                            myRes.Code = myDBcollection[i].components[j].code;
                             RefreshID myRes2 = new RefreshID();
                             myRes2.NewID = countComp;
                             myRes2.OldID = countComp;
                             int refresh = -1;
-                            // If another source already used the same old ID, its pair is pointed
-                            // at the new ID instead of a second pair being added. Lookups take the
-                            // first match only.
+                            // If a pair already has the same old ID, it is pointed at the new ID
+                            // instead of a second pair being added. Lookups take the first match
+                            // only.
                             for (int a = 0; a < OldNewIDCompColl.Count; a++) {
                                 if (OldNewIDCompColl[a].OldID == countComp) {
                                     OldNewIDCompColl[a].NewID = NewCountComp;
@@ -973,7 +978,7 @@ namespace Formula
            int lastrev = 1;
            int lastupd = 1;
            // Takes the largest single digit at Length-5 over all merge folders, starting from 1,
-           // as the version that names the section.
+           // as the version of the newest merge folder, which names the section and its merge.
            for (int i = 0; i < allfolders.Length; i++) {
                lastupd = int.Parse(allfolders[i].Substring(allfolders[i].Length - 5, 1));
                if (lastupd > lastrev) {
@@ -987,7 +992,7 @@ namespace Formula
            AMS.Profile.Xml myXml = new AMS.Profile.Xml(globalVariables.GstDataPath + "\\LAB\\AppData\\MergingDatabases.xml");
            if (!pIsRefresh) {
                /******************* APPENDI ************************/
-               myXml.SetValue(pMergeName + " " + lastrev + ".0.0", "Merging Name", pMergeName + " " + myNewLas + ".0.0");
+               myXml.SetValue(pMergeName + " " + lastrev + ".0.0", "Merging Name", pMergeName + " " + lastrev + ".0.0");
                for (int i = 0; i < pMyListSystem_DB.Count; i++) {
                    for (int j = 0; j < pMyListSystem_DB[i].databases.Count; j++) {
                        if (pMyListSystem_DB[i].databases[j].isChecked) {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Formula.Tests
 {
     /// <summary>
-    /// Diagnostics (J12), the advanced-search database (J14) and empty levels (J15).
+    /// Diagnostics (J12), merging (J13), the advanced-search database (J14) and empty levels (J15).
     /// </summary>
     public class UtilitiesTests
     {
@@ -65,6 +65,82 @@ namespace Formula.Tests
             string dir = Sample.NewFolder();
             Sample.Create(dir, nSF);
             return dir;
+        }
+
+        /// <summary>
+        /// The merge ends with a message box: a timer closes it as a user would.
+        /// </summary>
+        static DbStructure Merge(List<string> dirs, string name, bool isRefresh)
+        {
+            DbStructure merged = null;
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 100;
+                timer.Tick += delegate { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
+                timer.Start();
+                merged = Utilities.MergingDataBases(dirs.Select(d => new DbStructure(d)).ToList(), new List<string> { "SysA", "SysB" }, name, isRefresh);
+            }
+            List<Sistema_DB> systems = new List<Sistema_DB>();
+            foreach (string system in new[] { "SysA", "SysB" })
+            {
+                Sistema_DB sd = new Sistema_DB();
+                sd.sistema = system;
+                sd.databases.Add(new myDB { dbName = "Test", isChecked = true });
+                systems.Add(sd);
+            }
+            Utilities.WriteXml(systems, dirs, name, isRefresh);
+            return merged;
+        }
+
+        [Fact]
+        public void MergeRemapsOverlappingColorantsAndCansByCode()
+        {
+            string data = Sample.NewFolder();
+            globalVariables.GstDataPath = data;
+            Directory.CreateDirectory(Path.Combine(data, "LAB", "Merging"));
+            Directory.CreateDirectory(Path.Combine(data, "LAB", "AppData"));
+            string a = SampleDir(3), b = Sample.NewFolder();
+            // In B colorant 1 is YEL (A's colorant 2) and 2 is new; can 1 is 5L (A's can 2) and 2 is new.
+            DbStructure sb = Sample.Create(b, 3);
+            sb.components[0].code = "YEL"; sb.components[1].code = "BLU";
+            sb.cans[0].code = "5L"; sb.cans[1].code = "10L";
+            sb.saveAll();
+
+            DbStructure m = Merge(new List<string> { a, b }, "Mix", false);
+            Assert.Equal(Path.Combine(data, "LAB", "Merging", "Mix 1.0.0"), m.path.Replace('\\', '/'));
+            DbStructure r = Sample.Load(m.path);
+            Assert.Equal(new object[] { 4, "Systems", "Brand", true }, new object[] { r.config.nSF, r.config.sf1, r.config.sf2, r.config.isMerge });
+            Assert.Equal("RED YEL BLU", string.Join(" ", r.components.Cast<Component>().Select(c => c.code)));
+            Assert.Equal("1L 5L 10L", string.Join(" ", r.cans.Cast<Can>().Select(c => c.code)));
+            Assert.Equal(4, r.bases.Count);
+            foreach (int sys in new[] { 0, 1 })
+            {
+                IntermediateLevel system = (IntermediateLevel)r.firstLevels[sys];
+                Assert.Equal(sys == 0 ? "SysA" : "SysB", system.code);
+                IntermediateLevel first = (IntermediateLevel)system.nextLevels[0];
+                LastLevel last = (LastLevel)first.nextLevels[first.nextLevels.search("L")];
+                Assert.Equal(sys == 0 ? "5L" : "10L", r.cans.ItemFromID(first.cansAss[0].canID).code);
+                Assert.Equal(sys == 0 ? "1L" : "5L", r.cans.ItemFromID(last.cansAss[0].canID).code);
+                Assert.Equal(sys + 1, r.bases.ItemFromID(last.cansAss[0].baseID).sf1);
+                foreach (Formula f in last.formulas)
+                {
+                    string[] parts = f.formula.Split(';');
+                    string named = r.components.ItemFromID(long.Parse(parts[0])).code + (parts.Length > 3 ? "," + r.components.ItemFromID(long.Parse(parts[2])).code : "");
+                    string expected = f.key1 == "K1" ? (sys == 0 ? "RED,YEL" : "YEL,BLU") : (sys == 0 ? "YEL" : "BLU");
+                    Assert.Equal(expected, named);
+                    Assert.Equal(sys == 0 ? "1L" : "5L", r.cans.ItemFromID(f.canId).code);
+                    Assert.Equal(sys + 1, r.bases.ItemFromID(f.baseId).sf1);
+                }
+            }
+            AMS.Profile.Xml xml = new AMS.Profile.Xml(Path.Combine(data, "LAB", "AppData", "MergingDatabases.xml"));
+            Assert.Equal(new[] { "Mix 1.0.0" }, xml.GetSectionNames());
+            Assert.Equal(new[] { "Mix 1.0.0", "2", b, "SysB" }, new[] { "Merging Name", "CountDB", "System Path2", "System Name2" }.Select(e => (string)xml.GetValue("Mix 1.0.0", e)));
+
+            // A refresh of "Mix 1.0.0" gives revision 1.1.
+            m = Merge(new List<string> { a, b }, "Mix 1.0.0", true);
+            Assert.Equal(1, Sample.Load(m.path).config.updateVersion);
+            Assert.True(Directory.Exists(Path.Combine(data, "LAB", "Merging", "Mix 1.1.0")));
+            Assert.Equal("Mix 1.1.0", (string)xml.GetValue("Mix 1.1.0", "Merging Name"));
         }
 
         [Theory]
