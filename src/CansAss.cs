@@ -1190,8 +1190,6 @@ namespace Formula
             bool bSet = false;
             try
             {
-                pBases = new BasesCollection();
-                pBases.loadBases();
                 for (int i = 0; i < pBases.Count; i++)
                 {
                     if (pBases[i].description == pBaseDesc)
@@ -1367,8 +1365,6 @@ namespace Formula
             bool bSet = false;
             try
             {
-                pCans = new CansCollection();
-                pCans.loadCans();
                 for (int i = 0; i < pCans.Count; i++)
                 {
                     if (pCans[i].description == pCanDesc)
@@ -1501,8 +1497,8 @@ namespace Formula
             try
             {
                 bool val = false;
-                // A base list is loaded here without a parent structure, unlike GetBase.
                 BasesCollection tmpB = new BasesCollection();
+                tmpB.parent = globalVariables.GselectedDbStructure;
                 tmpB.loadBases();
 
                 val = Validate(c, tmpB);
@@ -1520,6 +1516,7 @@ namespace Formula
             {
                 bool val = false;
                 CansCollection tmpC = new CansCollection();
+                tmpC.parent = globalVariables.GselectedDbStructure;
                 tmpC.loadCans();
 
                 val = Validate(tmpC, b);
@@ -1538,8 +1535,10 @@ namespace Formula
             {
                 bool val = false;
                 CansCollection tmpC = new CansCollection();
+                tmpC.parent = globalVariables.GselectedDbStructure;
                 tmpC.loadCans();
                 BasesCollection tmpB = new BasesCollection();
+                tmpB.parent = globalVariables.GselectedDbStructure;
                 tmpB.loadBases();
 
                 val = Validate(tmpC, tmpB);

@@ -1279,10 +1279,7 @@ namespace Formula
             bool bRet = false;
             try
             {
-                // The collection passed in is replaced by a freshly loaded one, so the argument's
-                // contents are not used. The last base whose description matches sets baseId.
-                pBases = new BasesCollection();
-                pBases.loadBases();
+                // The last base of the collection passed in whose description matches sets baseId.
                 for (int i = 0; i < pBases.Count; i++)
                 {
                     if (pBases[i].description == pBaseDesc)
@@ -1371,6 +1368,7 @@ namespace Formula
             {
                 bool retValue = false;
                 myBaseColl = new BasesCollection();
+                myBaseColl.parent = globalVariables.GselectedDbStructure;
                 myBaseColl.loadBases();
                 retValue = this.Validate(myBaseColl);
                 return retValue;

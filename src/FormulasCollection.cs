@@ -584,6 +584,7 @@ namespace Formula
                 bool OK = false;
                 // Bases are reloaded from the database on every call.
                 BasesCollection oBaseCol = new BasesCollection();
+                oBaseCol.parent = globalVariables.GselectedDbStructure;
                 oBaseCol.loadBases();
 
                 OK = validate(pRemoveIfFail, oBaseCol);
