@@ -148,9 +148,9 @@ namespace Formula
                 // the new level is added below.
                 Livello.path = "SF" + parent.FirstFreeID();
 
-                // Removing the last three characters assumes this level's folder name is "SF" plus
-                // one digit; the copied folder is renamed after the first free ID.
-                Utilities.copyDirectory(sPath, sPath.Remove(sPath.Length - 3) + "SF" + parent.FirstFreeID(), true);
+                // This level's folder name "SF<ID>" is cut off; the copied folder is named after the
+                // first free ID.
+                Utilities.copyDirectory(sPath, sPath.Remove(sPath.Length - ("SF" + ID).Length) + "SF" + parent.FirstFreeID(), true);
 
                 // The level is added before save so that save can resolve the parent's database
                 // path.

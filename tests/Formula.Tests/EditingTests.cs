@@ -65,14 +65,35 @@ namespace Formula.Tests
             Assert.Equal("K1=1;10.5;2;3; K2=2;7;", Formulas(empty));
             Assert.Equal(900f, empty.cansAss[empty.cansAss.search(1, 1)].bfQuantity);
 
-            levels.RemoveItem(levels.search("E"), true);
+            // L and E both hold can 1 with base 1: the level above keeps one of them.
+            levels.RemoveItem(levels.search("N"), true);
             A(s).MoveNextLevelsCansAss();
             s = Sample.Load(dir);
             levels = Sample.Last(s).parent;
-            Assert.Equal(-1, levels.search("E"));
-            Assert.Empty(Sample.Last(s).cansAss);
+            Assert.Equal(new[] { -1, 0, 0 }, new[] { levels.search("N"), Sample.Last(s).cansAss.Count, levels[1].cansAss.Count });
             Assert.Equal(2, A(s).cansAss.Count);
             Assert.Equal(9.5f, A(s).cansAss[A(s).cansAss.search(1, 1)].price);
+        }
+
+        [Fact]
+        public void CloneLevelNamesTheCopyAfterTheFirstFreeIdWhateverItsLength()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            LevelsCollection levels = Sample.Last(Sample.Load(dir)).parent;
+            LastLevel t = new LastLevel(12, "T", "Twelve");
+            levels.Add(t);
+            t.formulas.Add(Sample.NewFormula(1, "T1", 1, 500, "1;2;"));
+            t.saveAll();
+            t.CloneLevel();
+            t.CloneLevel();
+
+            levels = Sample.Last(Sample.Load(dir)).parent;
+            LastLevel c1 = (LastLevel)levels[levels.search("CopyOf_T")];
+            LastLevel c2 = (LastLevel)levels[levels.search("Copy(1)Of_T")];
+            Assert.Equal(new long[] { 13, 14 }, new[] { c1.ID, c2.ID });
+            Assert.Equal("T1=1;2;", Formulas(c1));
+            Assert.Equal("T1=1;2;", Formulas(c2));
         }
 
         // J7
@@ -113,6 +134,25 @@ namespace Formula.Tests
         }
 
         // J8
+        [Fact]
+        public void ReplaceAddAndDeleteKeepTheirFactorAndBaseFilter()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            DbStructure s = Sample.Load(dir);
+            LastLevel last = Sample.Last(s);
+            last.ReplaceComponent(2d, 2, Comps(1, 100));
+            last.ReplaceComponent(1, Comps(2, 100), 0);
+            last.AddComponent(1, 2, 0);
+            Assert.Equal("K1=1;16.5;2;9; K2=1;14;2;8;", Formulas(last));
+            A(s).DeleteFromBase_ID(1, true, true);
+
+            s = Sample.Load(dir);
+            Assert.Equal("K2=1;14;2;8;", Formulas(Sample.Last(s)));
+            Assert.Empty(Sample.Last(s).cansAss);
+            Assert.Equal(2, A(s).cansAss[0].baseID);
+        }
+
         [Fact]
         public void FormulaDetailIsReadInMlAndGAndWrittenBack()
         {
@@ -190,6 +230,30 @@ namespace Formula.Tests
             last = Sample.Last(Sample.Load(dir));
             Assert.Equal("K1=1;10.5;2;3;", Formulas(last));
             Assert.Equal(new long[] { 1, 2 }, new[] { last.cansAss[0].canID, last.cansAss[1].canID });
+        }
+
+        [Fact]
+        public void APlugInOverwritesFormulasOnlyWhenAskedAndTouchesALevelOnce()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            DbStructure s = new DbStructure(dir);
+            globalVariables.GselectedDbStructure = s;
+            s.LoadForPlugin();
+            IntermediateLevel a = (IntermediateLevel)s.firstLevels.ManageForPlugin("X", "level a1");
+            LastLevel last = (LastLevel)a.nextLevels.ManageForPlugin("L", "Last level", true);
+            last.formulas.Add(Sample.NewFormula(1, "K9", 1, 100, "2;1;"));
+            Assert.Same(last, a.nextLevels.ManageForPlugin("l", "Other"));
+            Assert.Single(last.formulas);
+            string dest = Sample.NewFolder();
+            s.saveAll(dir, dest);
+
+            DbStructure r = Sample.Load(dest);
+            Assert.Equal(new[] { "A1", "level a1" }, new[] { A(r).code, A(r).description });
+            last = Sample.Last(r);
+            Assert.Equal("Last level", last.description);
+            Assert.Equal("K9=2;1;", Formulas(last));
+            Assert.Single(last.cansAss);
         }
 
         // J9
