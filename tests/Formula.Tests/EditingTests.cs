@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using Formula;
 using Xunit;
 
@@ -73,6 +72,8 @@ namespace Formula.Tests
             Assert.Equal(new[] { -1, 0, 0 }, new[] { levels.search("N"), Sample.Last(s).cansAss.Count, levels[1].cansAss.Count });
             Assert.Equal(2, A(s).cansAss.Count);
             Assert.Equal(9.5f, A(s).cansAss[A(s).cansAss.search(1, 1)].price);
+            s.firstLevels.RemoveItem(0, true);
+            Assert.Empty(Sample.Load(dir).firstLevels);
         }
 
         [Fact]
@@ -133,7 +134,6 @@ namespace Formula.Tests
             Assert.Empty(Sample.Last(Sample.Load(dir)).formulas);
         }
 
-        // J8
         [Fact]
         public void ReplaceAddAndDeleteKeepTheirFactorAndBaseFilter()
         {
@@ -153,6 +153,7 @@ namespace Formula.Tests
             Assert.Equal(2, A(s).cansAss[0].baseID);
         }
 
+        // J8
         [Fact]
         public void FormulaDetailIsReadInMlAndGAndWrittenBack()
         {
@@ -197,10 +198,10 @@ namespace Formula.Tests
             Assert.True(ca.SetCanPosition(0));
             Assert.True(ca.SetBasePosition(0));
             Assert.Equal(new[] { 0, 0 }, new[] { ca.GetCanPosition(), ca.GetBasePosition() });
-            Assert.True(ca.Validate());
+            Assert.True(ca.Validate(s.cans));
+            Assert.True(ca.Validate(s.bases));
             ca.baseID = 9;
-            Assert.False(ca.Validate(s.cans));
-            Assert.False(ca.Validate(s.bases));
+            Assert.False(ca.Validate());
         }
 
         [Fact]
@@ -267,7 +268,8 @@ namespace Formula.Tests
             s.LoadForPlugin();
             IntermediateLevel a = (IntermediateLevel)s.firstLevels.ManageForPlugin("a1", "Imported A1");
             LastLevel last = (LastLevel)a.nextLevels.ManageForPlugin("L", "Imported L");
-            LastLevel added = (LastLevel)a.nextLevels.ManageForPlugin("N", "Imported N", true);
+            IntermediateLevel b = (IntermediateLevel)s.firstLevels.ManageForPlugin("B", "New brand");
+            LastLevel added = (LastLevel)b.nextLevels.ManageForPlugin("N", "Imported N");
             Formula f = new Formula();
             f.ID = last.formulas.FirstFreeID();
             f.key1 = "K3";
@@ -293,10 +295,10 @@ namespace Formula.Tests
             Assert.Equal(new object[] { 3L, 500d }, new object[] { l.formulas[2].baseId, l.formulas[2].baseQuantity });
             Assert.Equal(1.3f, r.bases.ItemFromCode("NB").sw);
             Assert.Equal("BLU", r.components.ItemFromID(3).code);
-            LevelsCollection levels = l.parent;
+            Assert.Equal("Empty level", l.parent[l.parent.search("E")].description);
+            LevelsCollection levels = ((IntermediateLevel)r.firstLevels[r.firstLevels.search("B")]).nextLevels;
             Assert.Equal("N1=1;4;", Formulas((LastLevel)levels[levels.search("N")]));
-            Assert.Equal(900d, ((LastLevel)levels[levels.search("N")]).formulas[0].baseQuantity);
-            Assert.Equal("Empty level", levels[levels.search("E")].description);
+            Assert.Equal(900d, ((LastLevel)levels[0]).formulas[0].baseQuantity);
         }
     }
 }
