@@ -1192,6 +1192,8 @@ namespace Formula
             _new = false;
             _editing = false;
             _isDirty = false;
+            // The stored values become the originals that UPDATE and DELETE match.
+            SetOriginals();
         }
         #endregion
 

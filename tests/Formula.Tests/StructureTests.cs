@@ -94,6 +94,11 @@ namespace Formula.Tests
             last.formulas[0].color = 0x123456;
             last.formulas.saveAll();
             last.formulas.RemoveItem(1, true);
+            Formula added = (Formula)last.formulas.AddNew();
+            added.key1 = "K3";
+            last.formulas.saveAll();
+            added.note1 = "edited after its insert";
+            last.formulas.saveAll();
             CansAss ca = (CansAss)last.cansAss.AddNew();
             ca.canID = 2;
             ca.baseID = 2;
@@ -112,8 +117,9 @@ namespace Formula.Tests
             last = Sample.Last(s);
             Assert.Equal("Renamed", last.description);
             Assert.Single(last.parent);
-            Assert.Single(last.formulas);
+            Assert.Equal(2, last.formulas.Count);
             Assert.Equal(new object[] { "second", -1L }, new object[] { last.formulas[0].note2, last.formulas[0].color });
+            Assert.Equal("edited after its insert", last.formulas[last.formulas.search(1, "K3", "", "")].note1);
             Assert.Equal(12f, last.cansAss[last.cansAss.search(2, 2)].price);
         }
 
