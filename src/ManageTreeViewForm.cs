@@ -128,8 +128,6 @@ namespace Formula
                      pTreeNode.Nodes.Add(pLevColl[i].code);
                      pTreeNode.Nodes[pTreeNode.Nodes.Count - 1].ForeColor = Color.DodgerBlue;
 
-                     // pLap is not restored after the recursive call. It goes back to 0 only when
-                     // the child's next levels begin with a LastLevel.
                      pLap++;
                      ManageFormulaColor(plLev.nextLevels, pFlags, pLap, pTreeNode.Nodes[pTreeNode.Nodes.Count - 1], pKey1, pKey2, pKey3);
                   }
@@ -139,10 +137,8 @@ namespace Formula
                      ManageFormulaColor(plLev.nextLevels, pFlags, pLap, pTreeNode, pKey1, pKey2, pKey3);
                   }
 
-                  // nextLevels must be non-empty here, even after loading, otherwise indexing [0]
-                  // throws.
-                  if (plLev.nextLevels[0] is LastLevel)
-                     pLap = 0;
+                  // pLap is restored after the recursive call, for the next sibling.
+                  pLap--;
                }
             }
 
@@ -387,7 +383,7 @@ namespace Formula
          if (pFlags[pLap] && pTreeNode.Parent.Text != "MAIN")
          {
 
-            pResult = pResult + pTreeNode.Parent.Text;
+            pResult = pTreeNode.Parent.Text + (pResult != "" ? "\\" + pResult : "");
             pLap--;
             EditTreePath(pFlags, pLap, pTreeNode.Parent, ref pResult);
          }
