@@ -1137,15 +1137,15 @@ namespace Formula
        }
 
        /// <summary>
-       /// Largest number of subfolders in any folder of the data path, or -1 if reading fails.
+       /// Largest number of database folders in any system under LAB\Systems, or -1 if reading fails.
        /// </summary>
        private static int CalcolaMax() {
            try {
                int MAX = 0;
-               List<string> mySys = Utilities.RestituisciMergingDB(globalVariables.GstDataPath);
+               List<string> mySys = Utilities.RestituisciMergingDB(globalVariables.GstDataPath + "\\LAB\\Systems");
 
                for (int i = 0; i < mySys.Count; i++) {
-                   List<string> MyList = Utilities.RestituisciMergingDB(globalVariables.GstDataPath + "\\" + mySys[i]);
+                   List<string> MyList = Utilities.RestituisciMergingDB(globalVariables.GstDataPath + "\\LAB\\Systems\\" + mySys[i]);
                    if (MyList.Count > MAX) {
                        MAX = MyList.Count;
                    }
@@ -1167,8 +1167,8 @@ namespace Formula
            int count = 0;
            //ricalcolo il max
            int MAX = CalcolaMax();
-           // CalcolaMax returns -1 on failure, and any pN above the largest folder count in the
-           // data path stops the export.
+           // CalcolaMax returns -1 on failure, and any pN above the largest database count of a
+           // system stops the export.
            if (pN > MAX) {
                MessageBox.Show("Impossible Export this Selecton");
                return;
@@ -1179,6 +1179,7 @@ namespace Formula
                myFile2 = 0;
                myFile3 = 0;
                myFile4 = 0;
+               count = 0;
                List<string> MyList2 = RestituisciMergingDB(globalVariables.GstDataPath + "\\LAB\\Systems\\" + MyList[i]);
                // When a name does not parse, the catch keeps the previous value of myFile3 or
                // myFile2.
@@ -1207,8 +1208,6 @@ namespace Formula
                            myDBPath.Path = globalVariables.GstDataPath + "\\LAB\\Systems\\" + MyList[i] + "\\" + MyList2[j];
                            myAggList.Add(myDBPath);
                            count = count + 1;
-                           // count carries over to the next system unless it reached pN here,
-                           // where it is reset.
                            if (count == pN) {
                                count = 0;
                                break;
