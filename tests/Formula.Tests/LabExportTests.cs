@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -88,6 +89,46 @@ namespace Formula.Tests
             // number here, so which three of SysC's four is left open.
             List<string> chosen = Export(() => Utilities.systemWithVersion(3, "out", "Pack"));
             Assert.Equal(new[] { 2, 2, 3 }, new[] { "SysA", "SysB", "SysC" }.Select(n => chosen.Count(e => e.StartsWith("LAB\\Systems\\" + n + "\\"))));
+        }
+
+        [Fact]
+        public void TableAndColumnNamesOfAWorkbookAndADatabase()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            string xls = dir + "\\Book.xls";
+            File.Copy(globalVariables._baseDirectory + "\\StandardHERO.xls", xls);
+            File.Copy(xls, dir + "\\Book.xlsx");
+            Assert.Contains("Cans$", Utilities.RestituisciNomiTabelle(xls));
+            List<string> cans = new List<string> { "Code", "Description", "Capacity ml" };
+            Assert.Equal(cans, Utilities.RestituisciNomiColonne(xls, "Cans"));
+            Assert.Equal(cans, Utilities.RestituisciNomiColonneXLSX(dir + "\\Book.xlsx", "Cans$"));
+            Assert.Contains("Cans", Utilities.RestituisciNomiTabelleAccess(dir + "\\Main.mdb"));
+            Assert.Equal(new[] { "ID", "Code", "Description" }, Utilities.RestituisciNomiColonneAccess(dir + "\\Main.mdb", "Cans").Take(3));
+        }
+
+        [Fact]
+        public void FoldersFilesCopiesAndLookups()
+        {
+            string dir = Sample.NewFolder();
+            DbStructure s = Sample.Create(dir, 3);
+            string all = Sample.NewFolder() + "\\All", top = Sample.NewFolder() + "\\Top";
+            Utilities.copyDirectory(dir, all, true);
+            Utilities.copyDirectory(dir, top, false);
+            Assert.Equal(new[] { "SF1" }, Utilities.RestituisciMergingDB(all));
+            Assert.Equal(new[] { "Key.mdb" }, Utilities.RestituisciFileName(all + "\\SF1"));
+            Assert.Equal(new[] { "SF1", "SF2" }, Utilities.RestituisciMergingDB(all + "\\SF1").OrderBy(n => n));
+            Assert.Equal(new[] { "Main.mdb" }, Utilities.RestituisciFileName(top));
+            Assert.Empty(Utilities.RestituisciMergingDB(top));
+            Assert.Empty(Utilities.RestituisciMergingDB(dir + "\\none"));
+
+            Assert.True(Utilities.searchInAll(new List<DbStructure> { s }, "YEL"));
+            Assert.False(Utilities.searchInAll(new List<DbStructure> { s }, "BLU"));
+            List<RefreshID> pairs = new List<RefreshID> { new RefreshID { OldID = 5, NewID = 50 }, new RefreshID { OldID = 5, NewID = 60 } };
+            Assert.Equal(50, Utilities.GetNewIDFromOld(pairs, 5));
+            Assert.Equal(0, Utilities.GetNewIDFromOld(pairs, 6));
+            // The icon shipped beside the assembly, as a program passes its own folder.
+            Assert.Equal(new Size(16, 16), Utilities.setIcon(AppDomain.CurrentDomain.BaseDirectory).Size);
         }
     }
 }
