@@ -380,7 +380,8 @@ namespace Formula
       /// <param name="pResult">get the formula path</param>
       public static void EditTreePath(List<bool> pFlags, int pLap, TreeNode pTreeNode, ref string pResult)
       {
-         if (pFlags[pLap] && pTreeNode.Parent.Text != "MAIN")
+         // The tree holds only the shown levels, so every parent up to MAIN is on the path.
+         if (pTreeNode.Text != "MAIN" && pTreeNode.Parent.Text != "MAIN")
          {
 
             pResult = pTreeNode.Parent.Text + (pResult != "" ? "\\" + pResult : "");

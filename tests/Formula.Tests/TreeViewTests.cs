@@ -103,6 +103,11 @@ namespace Formula.Tests
             Assert.Equal(new List<string> { "A2", "A2\\E", "A2\\L", "A2\\L\\K1-K1 name", "A2\\L\\K2-K2 name", "B2", "B2\\M", "B2\\M\\KM-KM name" },
                 Paths(tv.Nodes, new List<string>()));
             Assert.Equal("B2\\M\\KM-KM name", ((LastLevel)((IntermediateLevel)((IntermediateLevel)s.firstLevels[1]).nextLevels[0]).nextLevels[0]).formulas[0].tmpTag);
+
+            // The last level is hidden: formulas hang under A2 and B2, and keep their full path.
+            tv = Build(s, true, true, false);
+            Assert.Contains("A1\\A2\\K1-K1 name", Paths(tv.Nodes, new List<string>()));
+            Assert.Equal("A1\\A2\\K1-K1 name", Sample.Last(s).formulas[0].tmpTag);
         }
     }
 }
