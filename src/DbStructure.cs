@@ -896,7 +896,7 @@ namespace Formula
 
                                     SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[0].ToString() + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
                                     pLastLevel.code.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" +
-                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + "'" + colonne1 + dummyString + strNote1 + "');";
+                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + colonne1 + dummyString + strNote1 + "');";
                                     break;
 
                                 case 3:
@@ -909,12 +909,12 @@ namespace Formula
 
                                     SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1].ToString() + "],[" + nomiCol[0].ToString() + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
                                     pLastLevel.code.Replace("'", "''") + "','" + pSecondLevelDesc.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" + pLastLevel.formulas[i].key3.Replace("'", "''") + "','" +
-                                    bs.code.Replace("'", "''") + "','" + qtaBase + "'" + colonne1 + dummyString + strNote1 + "');";
+                                    bs.code.Replace("'", "''") + "','" + qtaBase + colonne1 + dummyString + strNote1 + "');";
                                     break;
                                 case 4:
                                     SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1].ToString() + "],[" + nomiCol[0].ToString() + "],[" + nomiCol[2].ToString() + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
                                     pSecondLevelDesc.Replace("'", "''") + "','" + pMainLevelDesc.Replace("'", "''") + "','" + pLastLevel.code.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" +
-                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + "'" + colonne1 + dummyString + strNote1 + "');";
+                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + colonne1 + dummyString + strNote1 + "');";
                                     break;
                             }
 
