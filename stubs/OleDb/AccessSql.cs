@@ -299,7 +299,7 @@ namespace System.Data.OleDb
                 rest = close + 1;
             }
 
-            bool notNull = false;
+            int notNull = -1;
             bool hasDefault = false;
             bool hasCollate = false;
             int prev = -1;
@@ -308,7 +308,7 @@ namespace System.Data.OleDb
                 if (t[i].Kind != Kind.Word)
                     continue;
                 if (t[i].Is("NULL") && prev >= 0 && t[prev].Is("NOT"))
-                    notNull = true;
+                    notNull = i;
                 if (t[i].Is("DEFAULT"))
                     hasDefault = true;
                 if (t[i].Is("COLLATE"))
@@ -321,9 +321,16 @@ namespace System.Data.OleDb
                 text += " COLLATE NOCASE";
             if (group == "BOOLEAN")
             {
-                // Access Yes/No columns are never NULL; an added column reads 0 on old rows.
-                if (!notNull)
+                // Access Yes/No columns are never NULL: a NULL written becomes the default 0,
+                // and an added column reads 0 on the old rows.
+                if (notNull < 0)
                     text += " NOT NULL ON CONFLICT REPLACE";
+                else
+                {
+                    int after = NextNonSpace(t, notNull + 1, end);
+                    if (after < 0 || !t[after].Is("ON"))
+                        t[notNull].Text += " ON CONFLICT REPLACE";
+                }
                 if (!hasDefault)
                     text += " DEFAULT 0";
             }

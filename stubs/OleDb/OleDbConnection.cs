@@ -89,15 +89,16 @@ namespace System.Data.OleDb
             builder.DataSource = path;
             builder.FailIfMissing = true;
             builder.Pooling = false;
-            SqliteConnection c = new SqliteConnection(builder.ToString());
+            // WAL lets a writer on one connection proceed while another connection still has a
+            // reader open on the same file. The last connection to close checkpoints the log back
+            // into the file and removes the -wal and -shm files. (Mono.Data.Sqlite sets the mode
+            // itself on Open; left at its default it would switch back to DELETE and fail while
+            // another connection is open.)
+            SqliteConnection c = new SqliteConnection(builder.ToString() + ";Journal Mode=WAL");
             try
             {
                 c.Open();
-                // WAL lets a writer on one connection proceed while another connection still has
-                // a reader open on the same file. The last connection to close checkpoints the
-                // log back into the file and removes the -wal and -shm files.
                 Pragma(c, "PRAGMA busy_timeout=5000");
-                Pragma(c, "PRAGMA journal_mode=WAL");
             }
             catch
             {
@@ -119,7 +120,6 @@ namespace System.Data.OleDb
             }
             catch (SqliteException)
             {
-                // A read-only file keeps its journal mode.
             }
         }
 

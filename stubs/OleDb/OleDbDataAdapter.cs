@@ -232,7 +232,7 @@ namespace System.Data.OleDb
                             marks.Append(", ");
                         }
                         names.Append(Builder.Quote(c.ColumnName));
-                        marks.Append(AddParameter(cmd, row[c, DataRowVersion.Current]));
+                        marks.Append(AddParameter(cmd, CurrentValue(row, c)));
                     }
                     if (columns.Count == 0)
                         sql.Append("INSERT INTO ").Append(quotedTable).Append(" DEFAULT VALUES");
@@ -253,7 +253,7 @@ namespace System.Data.OleDb
                         if (i > 0)
                             sql.Append(", ");
                         sql.Append(Builder.Quote(columns[i].ColumnName)).Append(" = ")
-                           .Append(AddParameter(cmd, row[columns[i], DataRowVersion.Current]));
+                           .Append(AddParameter(cmd, CurrentValue(row, columns[i])));
                     }
                 }
                 else
@@ -289,6 +289,15 @@ namespace System.Data.OleDb
                 }
                 return 0;
             }
+        }
+
+        // A Yes/No column is never NULL in Access: an empty one is written as false.
+        private static object CurrentValue(DataRow row, DataColumn column)
+        {
+            object v = row[column, DataRowVersion.Current];
+            if (v is DBNull && column.DataType == typeof(bool))
+                return false;
+            return v;
         }
 
         private static string AddParameter(SqliteCommand cmd, object value)
