@@ -73,11 +73,15 @@ namespace Formula.Tests
             Control<UnitRichTextBox>(form, "txtqta2").Number = 3;
             Control<RadioButton>(form, "rdbw2").Checked = true;
             Control<CheckBox>(form, "chkall2").Checked = true;
+            // A double-click on a linked can unlinks it.
+            TreeNode linked = Child(Child(level, "BW"), "1L");
+            Mouse(tree, "OnNodeMouseDoubleClick", linked, 2);
+            Assert.Equal(1, linked.StateImageIndex);
             Control<Button>(form, "btnSave").PerformClick();
             form.Close();
 
             LastLevel last = Sample.Last(Sample.Load(dir));
-            Assert.Equal(2, last.cansAss.Count);
+            Assert.Single(last.cansAss);
             CansAss saved = last.cansAss[last.cansAss.search(2, 2)];
             Assert.Equal(new object[] { 12.5f, 3f, 0f, true, true }, new object[] { saved.price, saved.fpQuantity, saved.bfQuantity, saved.fpByWeight, saved.fpAll });
         }
