@@ -290,14 +290,8 @@ namespace Formula
                     // Formulas.mdb in place before the records below are saved into it.
                     string pDirectorySF = _baseDirectory + (level is IntermediateLevel ? @"\SFi" : @"\SFi\SFi");
                     Utilities.copyDirectory(pDirectorySF, pathDestination, false);  //false dice di non sovrascrivere
-                    // The SF row goes into the parent's database: Main.mdb at the root and the
-                    // parent level's Key.mdb below it. This is why the data-access path is reset
-                    // on every iteration, since the recursive call and the level saves below move
-                    // it elsewhere.
-                    if (File.Exists(pDestination + @"\Main.mdb"))
-                        globalVariables.GdataAccess.setDbPath(pDestination + @"\Main.mdb"); 
-                    else
-                        globalVariables.GdataAccess.setDbPath(pDestination + @"\Key.mdb"); 
+                    // The SF row goes into the parent's database: level.save picks Main.mdb at the
+                    // root and the parent level's Key.mdb below it.
                     level.save();
                     
                     // A level is rewritten from memory only when there is no source database or it
