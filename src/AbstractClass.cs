@@ -175,22 +175,24 @@ namespace Formula
         /// </summary>
         public void PasteCansAss()
         {
-            cansAss.Clear();
-
+            List<CansAss> copies = new List<CansAss>();
             for (int i = 0; i < globalVariables.GcansAss.Count; i++)
             {
-                CansAss temp1 = new CansAss();
-                // The new CansAss is replaced at once by the clipboard item, so both levels share
-                // the same objects.
-                temp1 = globalVariables.GcansAss[i];
-                cansAss.Add(temp1);
+                CansAss c = globalVariables.GcansAss[i];
+                // Each pasted CansAss is a copy, so the two levels do not share objects.
+                copies.Add(new CansAss(c.canID, c.baseID, c.cost, c.costByWeight, c.price, c.priceByWeight, c.unitId, c.bfQuantity, c.bfByWeight, c.bfAll, c.fpQuantity, c.fpByWeight, c.fpAll, c.users, c.flags, c.barcode));
             }
+            // This level's stored associations are deleted before the copies are pasted.
+            cansAss.loadCansAss();
+            for (int i = cansAss.Count - 1; i >= 0; i--)
+                cansAss.RemoveAt(i);
+            foreach (CansAss temp1 in copies)
+                cansAss.Add(temp1);
             // Marking them new makes saveAll insert them into this level's database rather than
             // update rows that belong to the source.
             cansAss.setNew(true);
             this.save();
             cansAss.saveAll();
-            cansAss.setNew(true);
         }
         /// <summary>
         /// metodo per copiare il livello
@@ -211,7 +213,7 @@ namespace Formula
             globalVariables.GlevelCopy.extCode = extCode;
             globalVariables.GlevelCopy.note1 = note1;
             globalVariables.GlevelCopy.path = "SF" + parent.FirstFreeID();
-            // The copy keeps the parent of the level it was taken from; PasteLevel then adds it to
+            // The copy keeps the parent of the level it was taken from until PasteLevel adds it to
             // the current level's parent, which may be a different collection.
             globalVariables.GlevelCopy.parent = this.parent;
 
@@ -221,6 +223,8 @@ namespace Formula
         /// </summary>
         public void PasteLevel()
         {
+            // The pasted level is numbered in the collection it lands in.
+            globalVariables.GlevelCopy.ID = parent.FirstFreeID();
             parent.Add(globalVariables.GlevelCopy);
         }
         #endregion
@@ -470,9 +474,8 @@ namespace Formula
                     else
                     {
                         il = (IntermediateLevel)this;
-                        // Cans assortments are only replaced for this level and its direct
-                        // LastLevel children; deeper sub-levels are called with pReplaceCansAss
-                        // false.
+                        // Cans assortments are replaced for this level and its LastLevel
+                        // children; deeper sub-levels are called with the same flag.
                         if (pReplaceCansAss)
                         {
                             il.ReplaceBase_IDfromCansAss(pBaseIDold, pBaseIDnew);
@@ -493,7 +496,7 @@ namespace Formula
                                 il.nextLevels[i].ReplaceBase_IDfromFormulas(pBaseIDold, pBaseIDnew);
                             }
                             else
-                                il.nextLevels[i].ReplaceBase_ID(pBaseIDold, pBaseIDnew, true, false);
+                                il.nextLevels[i].ReplaceBase_ID(pBaseIDold, pBaseIDnew, true, pReplaceCansAss);
                         }
                     }
                 }
@@ -626,8 +629,8 @@ namespace Formula
                         il = (IntermediateLevel)this;
                         il.cansAss.loadCansAss();
                         il.nextLevels.LoadAll();
-                        // Cans assortments are changed here and for direct LastLevel children;
-                        // deeper levels are called with pCansAss false.
+                        // Cans assortments are changed here and for LastLevel children; deeper
+                        // levels are called with the same flag.
                         if (pCansAss)
                         {
                             il.DeleteCansAssFromBase_ID(pBaseID);
@@ -646,7 +649,7 @@ namespace Formula
                                 il.nextLevels[i].DeleteFormulaFromBase_ID(pBaseID);
                             }
                             else
-                                il.nextLevels[i].DeleteFromBase_ID(pBaseID, true, false);
+                                il.nextLevels[i].DeleteFromBase_ID(pBaseID, true, pCansAss);
                         }
                     }
                 }
@@ -720,9 +723,8 @@ namespace Formula
             {
                 somma = somma + pComponents[i].comp_Qta;
             }
-            // The sum must be exactly 100 in floating point, so sums like 33.3 + 33.3 + 33.4 may
-            // not pass.
-            if(somma == 100)
+            // Rounded, so that sums like 33.3 + 33.3 + 33.4 pass despite floating point.
+            if(Math.Round(somma, 6) == 100)
             {
                 return true;
             } else {
@@ -1211,12 +1213,13 @@ namespace Formula
                 {
                     nextLevels[i].cansAss.loadCansAss();
                     canTemp = nextLevels[i].cansAss;
-                    // Walks each child's list backwards so RemoveAt(j) removes the item just
-                    // moved; the items end up in reverse order.
+                    // Walks each child's list backwards; each item is deleted from the child's
+                    // database before it joins this level, and the items end up in reverse order.
                     for (int j = canTemp.Count-1; j >= 0; j--)
                     {
-                        cansAss.Add(canTemp[j]);
+                        CansAss moved = canTemp[j];
                         canTemp.RemoveAt(j);
+                        cansAss.Add(moved);
                         // Marked new so they are inserted into this level's database instead of
                         // updating the child's rows.
                         cansAss[cansAss.Count-1].setNew(true);
@@ -1317,7 +1320,6 @@ namespace Formula
                 Formula1.note1 = globalVariables.GFormuleColl[i].note1;
                 Formula1.note2 = globalVariables.GFormuleColl[i].note2;
                 Formula1.note3 = globalVariables.GFormuleColl[i].note3;
-                Formula1.path = globalVariables.GFormuleColl[i].path;
                 Formula1.price = globalVariables.GFormuleColl[i].price;
                 Formula1.priceByWeight = globalVariables.GFormuleColl[i].priceByWeight;
                 Formula1.sw = globalVariables.GFormuleColl[i].sw;
@@ -1327,8 +1329,7 @@ namespace Formula
                 this.formulas.Add(Formula1);
                 Formula1.save();
             }
-            // Marked new after being saved one by one; the level record itself is then saved.
-            this.formulas.setNew(true);
+            // The formulas were saved one by one; the level record itself is then saved.
             this.save();
         }
         public void LoadForPlugin()

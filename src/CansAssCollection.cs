@@ -343,6 +343,15 @@ namespace Formula
         }
 
         /// <summary>
+        /// An association added to the list belongs to it, so it saves and deletes in its database.
+        /// </summary>
+        protected override void InsertItem(int index, CansAss item)
+        {
+            item.setParent(this);
+            base.InsertItem(index, item);
+        }
+
+        /// <summary>
         /// Deletes the association from the database before it leaves the list.
         /// </summary>
         protected override void RemoveItem(int index)
@@ -419,14 +428,13 @@ namespace Formula
                 for (int i = this.Count - 1; i >= 0; i--)
                 {
                     long ca = this[i].canID;
-                    // The key is canID and baseID joined as text, e.g. 12 and 3 give "123".
-                    // Different pairs can give the same key, such as 1 and 23.
-                    String cabaId = ca.ToString() + this[i].baseID.ToString();
+                    // The key is canID and baseID joined as text, e.g. 12 and 3 give "12;3".
+                    String cabaId = ca.ToString() + ";" + this[i].baseID.ToString();
 
                     for (int j = i - 1; j >= 0; j--)
                     {
                         long cab = this[j].canID;
-                        String cabId = cab.ToString() + this[j].baseID.ToString();
+                        String cabId = cab.ToString() + ";" + this[j].baseID.ToString();
                         // A pair is also rejected when its key starts with "0", meaning canID is
                         // 0.
                         if (cabaId == cabId || cabId == "00" || cabId.Substring(0, 1) == "0" 

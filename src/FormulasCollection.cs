@@ -501,6 +501,14 @@ namespace Formula
             return oFormula;
         }
         /// <summary>
+        /// A formula added to the collection belongs to it, so it saves and deletes in its database.
+        /// </summary>
+        protected override void InsertItem(int index, Formula item)
+        {
+            item.setParent(this);
+            base.InsertItem(index, item);
+        }
+        /// <summary>
         /// cancella elemento dalla collezione
         /// </summary>
         /// <param name="index">indice della formula da cancellare</param>

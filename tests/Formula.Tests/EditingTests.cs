@@ -77,6 +77,55 @@ namespace Formula.Tests
         }
 
         [Fact]
+        public void PastedAssociationsFormulasAndLevelsBelongToTheTarget()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            DbStructure s = Sample.Load(dir);
+            LastLevel last = Sample.Last(s);
+            LevelsCollection levels = last.parent;
+            LastLevel empty = (LastLevel)levels[levels.search("E")];
+            empty.cansAss.Add(new CansAss(2, 2));
+            empty.cansAss.saveAll();
+            last.CopyCansAss();
+            empty.PasteCansAss();
+            empty.cansAss[0].price = 7f;
+            empty.cansAss.saveAll();
+            Assert.Equal(9.5f, last.cansAss[0].price);
+            last.copyFormule();
+            empty.pasteFormule();
+            Formula p = empty.formulas[1];
+            p.salvaFormulaModificata(p.caricaFormula(false), false, "P");
+            empty.formulas.saveAll();
+            empty.formulas.RemoveAt(0);
+            // A level copied from another collection is numbered where it is pasted.
+            IntermediateLevel b = new IntermediateLevel(2, "B", "Brand B");
+            s.firstLevels.Add(b);
+            b.CreateEmptyDirectory();
+            b.save();
+            LastLevel d = new LastLevel(1, "D", "Level D");
+            b.nextLevels.Add(d);
+            d.CreateEmptyDirectory();
+            d.save();
+            d.CopyLevel();
+            empty.PasteLevel();
+            AbstractLevel pasted = levels[levels.Count - 1];
+            pasted.CreateEmptyDirectory();
+            pasted.save();
+
+            s = Sample.Load(dir);
+            last = Sample.Last(s);
+            levels = last.parent;
+            empty = (LastLevel)levels[levels.search("E")];
+            Assert.Equal(new long[] { 3, 2 }, new[] { levels[levels.search("D")].ID, empty.ID });
+            Assert.Equal("K1=1;10.5;2;3; K2=2;7;", Formulas(last));
+            Assert.Equal("K2=2;7;", Formulas(empty));
+            Assert.Equal(new[] { "", "P" }, new[] { last.formulas[1].extCode, empty.formulas[0].extCode });
+            Assert.Equal(new object[] { 1, 9.5f }, new object[] { last.cansAss.Count, last.cansAss[0].price });
+            Assert.Equal(new object[] { 1, 1L, 7f }, new object[] { empty.cansAss.Count, empty.cansAss[0].baseID, empty.cansAss[0].price });
+        }
+
+        [Fact]
         public void CloneLevelNamesTheCopyAfterTheFirstFreeIdWhateverItsLength()
         {
             string dir = Sample.NewFolder();
@@ -130,6 +179,7 @@ namespace Formula.Tests
             Assert.Equal("7;2;5;13;", a.correggiFormula("5;10;7;2;5;3;"));
             Assert.True(AbstractLevel.validaComponenti(Comps(1, 40, 2, 60)));
             Assert.False(AbstractLevel.validaComponenti(Comps(1, 40)));
+            Assert.True(AbstractLevel.validaComponenti(Comps(1, 10.1, 2, 66.6, 3, 23.3)));
             a.DeleteColorant(2, true);
             Assert.Empty(Sample.Last(Sample.Load(dir)).formulas);
         }
@@ -151,6 +201,25 @@ namespace Formula.Tests
             Assert.Equal("K2=1;14;2;8;", Formulas(Sample.Last(s)));
             Assert.Empty(Sample.Last(s).cansAss);
             Assert.Equal(2, A(s).cansAss[0].baseID);
+        }
+
+        [Fact]
+        public void BaseChangesReachTheAssociationsOfEveryLevel()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 4);
+            DbStructure s = Sample.Load(dir);
+            A(s).ReplaceBase_ID(2, 1, true, true);
+
+            s = Sample.Load(dir);
+            IntermediateLevel a2 = (IntermediateLevel)A(s).nextLevels[0];
+            Assert.Equal(new long[] { 1, 1, 1 }, new[] { A(s).cansAss[0].baseID, a2.cansAss[0].baseID, Sample.Last(s).formulas[1].baseId });
+            A(s).DeleteFromBase_ID(1, true, true);
+
+            s = Sample.Load(dir);
+            a2 = (IntermediateLevel)A(s).nextLevels[0];
+            LastLevel last = Sample.Last(s);
+            Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { A(s).cansAss.Count, a2.cansAss.Count, last.cansAss.Count, last.formulas.Count });
         }
 
         // J8
@@ -216,21 +285,26 @@ namespace Formula.Tests
             Assert.True(last.formulas.validate(true));
             last.cansAss.AddUnivoc(new CansAss(1, 1));
             last.cansAss.AddUnivoc(new CansAss(2, 2));
-            CansAss bad = (CansAss)last.cansAss.AddNew();
-            bad.canID = 2;
-            bad.baseID = 9;
+            // (1,12) and (11,2) are two pairs.
+            ((Base)s.bases.AddNew()).ID = 12;
+            ((Can)s.cans.AddNew()).ID = 11;
+            s.bases.saveAll();
+            s.cans.saveAll();
+            last.cansAss.Add(new CansAss(1, 12));
+            last.cansAss.Add(new CansAss(11, 2));
+            last.cansAss.Add(new CansAss(2, 9));
             last.cansAss.saveAll();
-            Assert.Equal(3, last.cansAss.Count);
+            Assert.Equal(5, last.cansAss.Count);
             Assert.False(last.cansAss.validate(false));
             CansAss twice = (CansAss)last.cansAss.AddNew();
             twice.canID = 1;
             twice.baseID = 1;
             Assert.True(last.cansAss.validate(true));
-            Assert.Equal(2, last.cansAss.Count);
+            Assert.Equal(4, last.cansAss.Count);
 
             last = Sample.Last(Sample.Load(dir));
             Assert.Equal("K1=1;10.5;2;3;", Formulas(last));
-            Assert.Equal(new long[] { 1, 2 }, new[] { last.cansAss[0].canID, last.cansAss[1].canID });
+            Assert.Equal(new long[] { 1, 1, 2, 11 }, new[] { last.cansAss[0].canID, last.cansAss[1].canID, last.cansAss[2].canID, last.cansAss[3].canID });
         }
 
         [Fact]
