@@ -44,6 +44,7 @@ namespace Formula
         public void setConnection(OleDbConnection pConnection)
         {
             myConnection = pConnection;
+            myCommand.Connection = myConnection;
         }
 
         /// <summary>
@@ -358,6 +359,23 @@ namespace Formula
                 throw ex;
             }
 
+        }
+
+        /// <summary>
+        /// Runs stSql with its "?" placeholders bound, in order, to pValues.
+        /// </summary>
+        public void eseguiNonQuery(string stSql, params object[] pValues)
+        {
+            foreach (object value in pValues)
+                myCommand.Parameters.AddWithValue("?", value);
+            try
+            {
+                eseguiNonQuery(stSql);
+            }
+            finally
+            {
+                myCommand.Parameters.Clear();
+            }
         }
 
         /// <summary>

@@ -264,9 +264,8 @@ namespace Formula
             
             // Integer division: 100 / Count truncates before the result is stored as a float, so 3
             // top-level levels give 33 per level and the bar tops out at 1 + 99 = 100, while 7
-            // levels give 14 each and end at 99. With no top-level levels this throws
-            // DivideByZeroException after the shared tables are already written.
-            _ProgressBarIncrement = 100 / firstLevels.Count;
+            // levels give 14 each and end at 99. With no top-level levels there is nothing to step.
+            _ProgressBarIncrement = 100 / Math.Max(firstLevels.Count, 1);
             _ProgressBarValuePercSave++;
             saveSFAndCreateDirs(_path, _firstLevels, pPathDBoriginal);
             OnProgressBarUpdateSave(100, PluginProgressBarEventType.Saving);

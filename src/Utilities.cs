@@ -1335,8 +1335,8 @@ namespace Formula
            }
        }
        /// <summary>
-       /// Folder names only, not full paths. On an error it returns what was collected so far,
-       /// possibly an empty list.
+       /// Folder names only, not full paths, sorted by name. On an error it returns what was
+       /// collected so far, possibly an empty list.
        /// </summary>
        public static List<string> RestituisciMergingDB(string pPath) {
            List<string> myDir = new List<string>();
@@ -1345,6 +1345,7 @@ namespace Formula
                    DirectoryInfo directory = new DirectoryInfo(sitem);
                    myDir.Add(directory.Name);
                }
+               myDir.Sort();
            }
            catch {
                return myDir;
@@ -1515,8 +1516,7 @@ namespace Formula
                            }
                            else {
                                IntermediateLevel myIntLev2 = (IntermediateLevel)myIntLev.nextLevels[j];
-                               // The nested intermediate's nextLevels is iterated without calling
-                               // load(), so it covers only what is already in memory.
+                               myIntLev2.nextLevels.load();
                                for (int w = 0; w < myIntLev2.nextLevels.Count; w++) {
                                    LastLevel myLast2 = (LastLevel)myIntLev2.nextLevels[w];
                                    myLast2.formulas.loadFormulasKey();
@@ -1594,6 +1594,13 @@ namespace Formula
                    IntermediateLevel tmpIntLev = (IntermediateLevel)pmyLLev.parent.parent;
                    mySql = "INSERT INTO [ID" + myIndexTable + "] ([ID], [SF1], [SF2], [FSel]) VALUES (" + pkeyIndex + ",'" + tmpIntLev.description.Replace("'", "''").Trim() + "','" + pmyLLev.description.Replace("'", "''").Trim() + "','" + tmpIntLev.ID + ";" + pmyLLev.ID + ";" + pMyCurrentFormula.ID + "');";
                    myDataForAdvSearch.eseguiNonQuery(mySql);
+               }
+               // With four, SF1 to SF3 hold the three level descriptions and FSel is
+               // "intermediateID;intermediateID;lastLevelID;formulaID".
+               if (globalVariables.GselectedDbStructure.config.nSF == 4) {
+                   IntermediateLevel tmpIntLev2 = (IntermediateLevel)pmyLLev.parent.parent;
+                   IntermediateLevel tmpIntLev1 = (IntermediateLevel)tmpIntLev2.parent.parent;
+                   myDataForAdvSearch.eseguiNonQuery("INSERT INTO [ID" + myIndexTable + "] ([ID], [SF1], [SF2], [SF3], [FSel]) VALUES (?, ?, ?, ?, ?);", pkeyIndex, tmpIntLev1.description.Trim(), tmpIntLev2.description.Trim(), pmyLLev.description.Trim(), tmpIntLev1.ID + ";" + tmpIntLev2.ID + ";" + pmyLLev.ID + ";" + pMyCurrentFormula.ID);
                }
                // With two levels, FSel is "lastLevelID;formulaID" and SF2 is left empty.
                if (globalVariables.GselectedDbStructure.config.nSF == 2) {

@@ -1,3 +1,4 @@
+extern alias formula;
 using System;
 using System.Collections;
 using System.Data;
@@ -73,6 +74,15 @@ namespace Formula.Tests
             // Closing a reader leaves the static connection open for the next call.
             Assert.Equal(2L, Convert.ToInt64(data.eseguiScalare("SELECT COUNT(*) FROM Cans")));
             data.CloseStaticConnection();
+            Assert.Equal("Small", data.eseguiScalare("SELECT Description FROM Cans WHERE ID = 1"));
+
+            // A connection handed in serves the calls after it.
+            string other = Sample.NewFolder();
+            Sample.Create(other, 2);
+            data.setConnection(new formula::System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + other + "\\Main.mdb"));
+            data.eseguiNonQuery("UPDATE Cans SET Description = 'Tiny' WHERE ID = 1");
+            Assert.Equal("Tiny", data.eseguiScalare("SELECT Description FROM Cans WHERE ID = 1"));
+            data.setDbPath(dir + "\\Main.mdb");
             Assert.Equal("Small", data.eseguiScalare("SELECT Description FROM Cans WHERE ID = 1"));
         }
     }

@@ -89,6 +89,9 @@ namespace Formula.Tests
             // number here, so which three of SysC's four is left open.
             List<string> chosen = Export(() => Utilities.systemWithVersion(3, "out", "Pack"));
             Assert.Equal(new[] { 2, 2, 3 }, new[] { "SysA", "SysB", "SysC" }.Select(n => chosen.Count(e => e.StartsWith("LAB\\Systems\\" + n + "\\"))));
+            // The newest databases are taken by version, however the folders come listed.
+            Lab("SysA\\Alpha 1.0.0", "SysA\\Alpha 1.0.1", "SysA\\Alpha 2.1.0");
+            Assert.Equal(new List<string> { "LAB\\Systems\\SysA\\Alpha 2.1.0" }, Export(() => Utilities.systemWithVersion(2, "out", "Pack")));
         }
 
         [Fact]

@@ -150,6 +150,16 @@ namespace Formula.Tests
                 Assert.Equal("1;10.5;2;3;", last.formulas[0].formula);
                 Assert.Equal(900f, last.cansAss[0].bfQuantity);
             }
+
+            // A structure with no levels yet is saved too.
+            string bare = Sample.NewFolder();
+            s = new DbStructure(bare);
+            ((Base)s.bases.AddNew()).code = "BW";
+            progress.Clear();
+            s.ProgressBarUpdateSave += (sender, value, type) => progress.Add(value);
+            s.saveAll();
+            Assert.Equal(100f, progress[progress.Count - 1]);
+            Assert.Equal("BW", Sample.Load(bare).bases[0].code);
         }
 
         [Fact]

@@ -146,6 +146,7 @@ namespace Formula.Tests
         [Theory]
         [InlineData(2)]
         [InlineData(3)]
+        [InlineData(4)]
         public void AdvancedSearchHasARowPerKeyAndPerFormula(int nSF)
         {
             string root = Sample.NewFolder();
@@ -169,11 +170,13 @@ namespace Formula.Tests
             db.setDbPath(Path.Combine(tmp, "AdvSearch.mdb"));
             DataTable keys = db.restituisciTabella("SELECT * FROM AdvSearch ORDER BY ID");
             Assert.Equal(new[] { "1 K1 K1 name", "2 K2 K2 name" }, keys.Rows.Cast<DataRow>().Select(x => x[0] + " " + x[1] + " " + x[2]));
-            DataTable rows = db.restituisciTabella("SELECT ID, SF1, SF2, FSel FROM ID1 ORDER BY FSel");
+            DataTable rows = db.restituisciTabella("SELECT ID, SF1, SF2, SF3, FSel FROM ID1 ORDER BY FSel");
             string[] expected = nSF == 2
-                ? new[] { "1 Last level  1;1", "2 Last level  1;2", "1 Empty level  2;5" }
-                : new[] { "1 Level A1 Last level 1;1;1", "2 Level A1 Last level 1;1;2", "1 Level A1 Empty level 1;2;5" };
-            Assert.Equal(expected, rows.Rows.Cast<DataRow>().Select(x => x[0] + " " + x[1] + " " + x[2] + " " + x[3]));
+                ? new[] { "1 Last level   1;1", "2 Last level   1;2", "1 Empty level   2;5" }
+                : nSF == 3
+                ? new[] { "1 Level A1 Last level  1;1;1", "2 Level A1 Last level  1;1;2", "1 Level A1 Empty level  1;2;5" }
+                : new[] { "1 Level A1 Level A2 Last level 1;1;1;1", "2 Level A1 Level A2 Last level 1;1;1;2", "1 Level A1 Level A2 Empty level 1;1;2;5" };
+            Assert.Equal(expected, rows.Rows.Cast<DataRow>().Select(x => x[0] + " " + x[1] + " " + x[2] + " " + x[3] + " " + x[4]));
         }
 
         [Fact]
