@@ -306,7 +306,14 @@ namespace Formula
         {
             if (parent != null)
             {
-                globalVariables.GdataAccess.setDbPath(parent.path + (File.Exists(parent.path + "\\Main.mdb") ? "\\Main.mdb" : "\\Key.mdb"));
+                if (File.Exists(parent.path + "\\Main.mdb"))
+                {
+                    globalVariables.GdataAccess.setDbPath(parent.path + "\\Main.mdb");
+                }
+                else
+                {
+                    globalVariables.GdataAccess.setDbPath(parent.path + "\\Key.mdb");
+                }
 
                 string sql;
                 sql = "SELECT DISTINCTROW SF.* FROM SF WHERE ID=" + this.ID;

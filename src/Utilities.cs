@@ -794,8 +794,12 @@ namespace Formula
                for (int i = 0; i < myDBcollection.Count; i++) {
                    // The pairs of earlier sources keep their codes and new IDs but no longer match
                    // an old ID, so lookups for this source find only its own pairs.
-                   foreach (RefreshID r in OldNewIDcansColl) r.OldID = -1;
-                   foreach (RefreshID r in OldNewIDCompColl) r.OldID = -1;
+                   foreach (RefreshID r in OldNewIDcansColl) {
+                       r.OldID = -1;
+                   }
+                   foreach (RefreshID r in OldNewIDCompColl) {
+                       r.OldID = -1;
+                   }
                    myDBcollection[i].loadAll();
                    // Only key1 is compared, and only against the first database. A mismatch shows
                    // a message but the merge goes on.
@@ -1479,8 +1483,8 @@ namespace Formula
                // Reuses the static connection opened by CreaAdvSearchDB. It must already be open
                // before this method runs.
                mydata = myDataForAdvSearch;
-               // The table list is read from the template file under the startup path, not from
-               // the working copy.
+               // The table list is read from the template AdvSearch.mdb, not from the working
+               // copy.
                List<string> tableName = RestituisciNomiTabelleAccess(globalVariables._baseDirectory + "\\AdvSearch.mdb");
                for (int i = 0; i < tableName.Count; i++) {
                    if (tableName[i] == "AdvSearch") {

@@ -698,7 +698,9 @@ namespace Formula
                 // they write the controls back only outside GetNodeTag.
                 grbprod.Visible = !rdbqta.Checked;
                 if (_doUpdateEvent)
+                {
                     SetNodeTag(treeView1.SelectedNode);
+                }
             }
             catch (System.Exception ee) 
             {
@@ -712,7 +714,9 @@ namespace Formula
             {
                 grbqta.Visible = !rdbprod.Checked;
                 if (_doUpdateEvent)
+                {
                     SetNodeTag(treeView1.SelectedNode);
+                }
             }
             catch (System.Exception ee) 
             {

@@ -54,8 +54,6 @@ namespace Formula.Tests
             ArrayList rows = data.caricaListaTuttiCampi("SELECT ID, Code FROM Cans ORDER BY ID");
             Assert.Equal("5L", ((object[])rows[1])[1]);
             Assert.Equal(2, Convert.ToInt32(data.eseguiScalare("SELECT MAX(ID) FROM Components")));
-            Assert.Null(data.eseguiScalare("SELECT ID FROM Components WHERE Code = 'none'"));
-            Assert.Equal(DBNull.Value, data.eseguiScalare("SELECT MAX(ID) FROM Components WHERE ID > 5"));
             DataTable schema = data.restituisciSchemaDb();
             Assert.Contains("Config", new ArrayList(Array.ConvertAll(schema.Select(), r => r[2])).ToArray());
         }

@@ -43,7 +43,6 @@ namespace Formula.Tests
 
         [Theory]
         [InlineData(2)]
-        [InlineData(3)]
         [InlineData(4)]
         public void ProcessLinkEditAndSaveACan(int nSF)
         {

@@ -307,6 +307,7 @@ namespace Formula.Tests
             Assert.Equal(new long[] { 1, 1, 2, 11 }, new[] { last.cansAss[0].canID, last.cansAss[1].canID, last.cansAss[2].canID, last.cansAss[3].canID });
         }
 
+        // J9
         [Fact]
         public void APlugInOverwritesFormulasOnlyWhenAskedAndTouchesALevelOnce()
         {
@@ -331,7 +332,6 @@ namespace Formula.Tests
             Assert.Single(last.cansAss);
         }
 
-        // J9
         [Fact]
         public void APlugInImportAddsLevelsAndFormulas()
         {

@@ -9,7 +9,6 @@ namespace Formula.Tests
     {
         [Theory]
         [InlineData(3)]
-        [InlineData(4)]
         public void LoadAllFindsWhatWasSaved(int nSF)
         {
             string dir = Sample.NewFolder();

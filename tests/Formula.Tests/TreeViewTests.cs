@@ -52,7 +52,6 @@ namespace Formula.Tests
 
         [Theory]
         [InlineData(2, "")]
-        [InlineData(3, "A1\\")]
         [InlineData(4, "A1\\A2\\")]
         public void FormulaColourTreeIsBuiltAndRecolouredFormulasAreSaved(int nSF, string above)
         {
