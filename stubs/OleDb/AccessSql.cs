@@ -104,13 +104,6 @@ namespace System.Data.OleDb
                     i++;
                     list.Add(new Token(Kind.Param, "?"));
                 }
-                else if (c == '@' && i + 1 < n && IsWordChar(sql[i + 1]))
-                {
-                    i++;
-                    while (i < n && IsWordChar(sql[i]))
-                        i++;
-                    list.Add(new Token(Kind.Param, sql.Substring(start, i - start)));
-                }
                 else if (IsWordChar(c))
                 {
                     while (i < n && IsWordChar(sql[i]))
@@ -154,21 +147,13 @@ namespace System.Data.OleDb
                     MapAlterTable(t, second + 1);
             }
 
-            Dictionary<string, int> named = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
             int count = 0;
             for (int i = 0; i < t.Count; i++)
             {
                 Token tok = t[i];
                 if (tok.Kind == Kind.Param)
                 {
-                    int slot;
-                    if (tok.Text == "?" || !named.TryGetValue(tok.Text, out slot))
-                    {
-                        slot = count++;
-                        if (tok.Text != "?")
-                            named[tok.Text] = slot;
-                    }
-                    tok.Text = "@p" + slot;
+                    tok.Text = "@p" + count++;
                 }
                 else if (tok.Kind == Kind.Word)
                 {
@@ -274,12 +259,6 @@ namespace System.Data.OleDb
             int name = NextNonSpace(t, start, end);
             if (name < 0)
                 return;
-            string[] tableConstraints = { "CONSTRAINT", "PRIMARY", "UNIQUE", "CHECK", "FOREIGN" };
-            foreach (string w in tableConstraints)
-            {
-                if (t[name].Is(w))
-                    return;
-            }
             int type = NextNonSpace(t, name + 1, end);
             if (type < 0 || t[type].Kind != Kind.Word)
                 return;
@@ -301,7 +280,6 @@ namespace System.Data.OleDb
 
             int notNull = -1;
             bool hasDefault = false;
-            bool hasCollate = false;
             int prev = -1;
             for (int i = rest; i < end; i++)
             {
@@ -311,14 +289,10 @@ namespace System.Data.OleDb
                     notNull = i;
                 if (t[i].Is("DEFAULT"))
                     hasDefault = true;
-                if (t[i].Is("COLLATE"))
-                    hasCollate = true;
                 prev = i;
             }
 
             string text = group;
-            if (group == "TEXT" && !hasCollate)
-                text += " COLLATE NOCASE";
             if (group == "BOOLEAN")
             {
                 // Access Yes/No columns are never NULL: a NULL written becomes the default 0,
@@ -337,55 +311,22 @@ namespace System.Data.OleDb
             t[type].Text = text;
         }
 
+        // The type names that the code's CREATE TABLE and ALTER TABLE statements write.
         private static string TypeGroup(string type)
         {
             switch (type)
             {
                 case "TEXT":
-                case "CHAR":
-                case "VARCHAR":
-                case "NCHAR":
                 case "NVARCHAR":
                 case "STRING":
-                case "MEMO":
-                case "LONGTEXT":
-                case "NTEXT":
-                case "NOTE":
-                case "LONGCHAR":
                     return "TEXT";
                 case "INT":
-                case "INTEGER":
-                case "LONG":
-                case "SHORT":
-                case "SMALLINT":
-                case "BYTE":
-                case "TINYINT":
                     return "INT";
                 case "SINGLE":
-                case "REAL":
                     return "REAL";
-                case "DOUBLE":
-                case "FLOAT":
-                case "NUMBER":
-                case "NUMERIC":
-                case "DECIMAL":
-                case "CURRENCY":
-                case "MONEY":
-                    return "DOUBLE";
                 case "BIT":
                 case "BOOLEAN":
-                case "YESNO":
-                case "LOGICAL":
                     return "BOOLEAN";
-                case "DATETIME":
-                case "DATE":
-                case "TIME":
-                    return "DATETIME";
-                case "BINARY":
-                case "VARBINARY":
-                case "LONGBINARY":
-                case "IMAGE":
-                    return "BLOB";
             }
             return null;
         }

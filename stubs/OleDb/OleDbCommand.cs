@@ -1,31 +1,20 @@
 // Stand-in for System.Data.OleDb (the Jet/ACE engine) that hands the work to SQLite.
 // The Access SQL is rewritten by AccessSql; parameters are positional, as in OleDb: each "?"
-// (or "@name") takes the next value of Parameters.
+// takes the next value of Parameters.
 using System;
-using System.Data.Common;
 using System.Globalization;
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-    public sealed class OleDbCommand : DbCommand
+    public sealed class OleDbCommand
     {
         private string commandText = "";
-        private int commandTimeout = 30;
-        private CommandType commandType = CommandType.Text;
         private OleDbConnection connection;
-        private DbTransaction transaction;
-        private UpdateRowSource updatedRowSource = UpdateRowSource.Both;
-        private bool designTimeVisible = true;
         private readonly OleDbParameterCollection parameters = new OleDbParameterCollection();
 
         public OleDbCommand()
         {
-        }
-
-        public OleDbCommand(string cmdText)
-        {
-            CommandText = cmdText;
         }
 
         public OleDbCommand(string cmdText, OleDbConnection connection)
@@ -34,83 +23,24 @@ namespace System.Data.OleDb
             this.connection = connection;
         }
 
-        public override string CommandText
+        public string CommandText
         {
             get { return commandText; }
             set { commandText = value ?? ""; }
         }
 
-        public override int CommandTimeout
-        {
-            get { return commandTimeout; }
-            set { commandTimeout = value; }
-        }
-
-        public override CommandType CommandType
-        {
-            get { return commandType; }
-            set { commandType = value; }
-        }
-
-        public override bool DesignTimeVisible
-        {
-            get { return designTimeVisible; }
-            set { designTimeVisible = value; }
-        }
-
-        public override UpdateRowSource UpdatedRowSource
-        {
-            get { return updatedRowSource; }
-            set { updatedRowSource = value; }
-        }
-
-        public new OleDbConnection Connection
+        public OleDbConnection Connection
         {
             get { return connection; }
             set { connection = value; }
         }
 
-        protected override DbConnection DbConnection
-        {
-            get { return connection; }
-            set { connection = (OleDbConnection)value; }
-        }
-
-        public new OleDbParameterCollection Parameters
+        public OleDbParameterCollection Parameters
         {
             get { return parameters; }
         }
 
-        protected override DbParameterCollection DbParameterCollection
-        {
-            get { return parameters; }
-        }
-
-        protected override DbTransaction DbTransaction
-        {
-            get { return transaction; }
-            set { transaction = value; }
-        }
-
-        public override void Cancel()
-        {
-        }
-
-        public override void Prepare()
-        {
-        }
-
-        public new OleDbParameter CreateParameter()
-        {
-            return new OleDbParameter();
-        }
-
-        protected override DbParameter CreateDbParameter()
-        {
-            return CreateParameter();
-        }
-
-        public new OleDbDataReader ExecuteReader()
+        public OleDbDataReader ExecuteReader()
         {
             return ExecuteReader(CommandBehavior.Default);
         }
@@ -118,7 +48,7 @@ namespace System.Data.OleDb
         /// <summary>
         /// With CommandBehavior.CloseConnection, closing the reader closes the connection.
         /// </summary>
-        public new OleDbDataReader ExecuteReader(CommandBehavior behavior)
+        public OleDbDataReader ExecuteReader(CommandBehavior behavior)
         {
             SqliteCommand c = CreateSqliteCommand(AccessSql.Translate(commandText), "ExecuteReader");
             try
@@ -132,12 +62,7 @@ namespace System.Data.OleDb
             }
         }
 
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
-        {
-            return ExecuteReader(behavior);
-        }
-
-        public override int ExecuteNonQuery()
+        public int ExecuteNonQuery()
         {
             using (SqliteCommand c = CreateSqliteCommand(AccessSql.Translate(commandText), "ExecuteNonQuery"))
             {
@@ -148,7 +73,7 @@ namespace System.Data.OleDb
         /// <summary>
         /// Null when there is no row, DBNull.Value when the first column is NULL.
         /// </summary>
-        public override object ExecuteScalar()
+        public object ExecuteScalar()
         {
             using (OleDbDataReader r = ExecuteReader())
             {
@@ -177,10 +102,10 @@ namespace System.Data.OleDb
                 {
                     return new OleDbDataReader(c.ExecuteReader(), c, connection, CommandBehavior.Default, 1);
                 }
-                catch (SqliteException)
+                catch
                 {
-                    // A view or a table without rowid: read it plainly.
                     c.Dispose();
+                    throw;
                 }
             }
             SqliteCommand plain = CreateSqliteCommand(sql, "Fill");
@@ -201,8 +126,6 @@ namespace System.Data.OleDb
                 throw new InvalidOperationException(method + ": Connection property has not been initialized.");
             if (connection.State != ConnectionState.Open)
                 throw new InvalidOperationException(method + " requires an open and available Connection. The connection's current state is closed.");
-            if (commandType != CommandType.Text)
-                throw new NotSupportedException("Only CommandType.Text is supported.");
             if (sql.ParameterCount > parameters.Count)
                 throw new InvalidOperationException("No value given for one or more required parameters.");
             SqliteCommand c = connection.Inner.CreateCommand();

@@ -3,13 +3,12 @@
 // tables, named with the "$" suffix ("Settings$").
 using System;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-    public sealed class OleDbConnection : DbConnection
+    public sealed class OleDbConnection
     {
         private string connectionString = "";
         private SqliteConnection inner;
@@ -19,12 +18,7 @@ namespace System.Data.OleDb
         {
         }
 
-        public OleDbConnection(string connectionString)
-        {
-            ConnectionString = connectionString;
-        }
-
-        public override string ConnectionString
+        public string ConnectionString
         {
             get { return connectionString; }
             set
@@ -35,12 +29,7 @@ namespace System.Data.OleDb
             }
         }
 
-        public override string Database
-        {
-            get { return ""; }
-        }
-
-        public override string DataSource
+        private string DataSource
         {
             get
             {
@@ -49,17 +38,7 @@ namespace System.Data.OleDb
             }
         }
 
-        public override string ServerVersion
-        {
-            get
-            {
-                if (inner == null)
-                    throw new InvalidOperationException("The connection is closed.");
-                return inner.ServerVersion;
-            }
-        }
-
-        public override ConnectionState State
+        public ConnectionState State
         {
             get { return inner == null ? ConnectionState.Closed : ConnectionState.Open; }
         }
@@ -74,14 +53,14 @@ namespace System.Data.OleDb
             }
         }
 
-        public override void Open()
+        public void Open()
         {
             if (inner != null)
                 throw new InvalidOperationException("The connection is already open.");
             string source = DataSource;
             if (source.Length == 0)
                 throw new InvalidOperationException("The ConnectionString property has no Data Source.");
-            string path = ResolvePath(source.Replace('\\', '/'));
+            string path = source.Replace('\\', '/');
             if (!File.Exists(path))
                 throw new FileNotFoundException("Could not find file '" + source + "'.", path);
 
@@ -89,16 +68,10 @@ namespace System.Data.OleDb
             builder.DataSource = path;
             builder.FailIfMissing = true;
             builder.Pooling = false;
-            // WAL lets a writer on one connection proceed while another connection still has a
-            // reader open on the same file. The last connection to close checkpoints the log back
-            // into the file and removes the -wal and -shm files. (Mono.Data.Sqlite sets the mode
-            // itself on Open; left at its default it would switch back to DELETE and fail while
-            // another connection is open.)
-            SqliteConnection c = new SqliteConnection(builder.ToString() + ";Journal Mode=WAL");
+            SqliteConnection c = new SqliteConnection(builder.ToString());
             try
             {
                 c.Open();
-                Pragma(c, "PRAGMA busy_timeout=5000");
             }
             catch
             {
@@ -108,22 +81,7 @@ namespace System.Data.OleDb
             inner = c;
         }
 
-        private static void Pragma(SqliteConnection c, string sql)
-        {
-            try
-            {
-                using (SqliteCommand cmd = c.CreateCommand())
-                {
-                    cmd.CommandText = sql;
-                    cmd.ExecuteNonQuery();
-                }
-            }
-            catch (SqliteException)
-            {
-            }
-        }
-
-        public override void Close()
+        public void Close()
         {
             if (inner == null)
                 return;
@@ -136,13 +94,6 @@ namespace System.Data.OleDb
             c.Dispose();
         }
 
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                Close();
-            base.Dispose(disposing);
-        }
-
         internal void ReaderOpened(OleDbDataReader r)
         {
             readers.Add(r);
@@ -153,39 +104,15 @@ namespace System.Data.OleDb
             readers.Remove(r);
         }
 
-        public new OleDbCommand CreateCommand()
-        {
-            return new OleDbCommand("", this);
-        }
-
-        protected override DbCommand CreateDbCommand()
-        {
-            return CreateCommand();
-        }
-
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
-        {
-            throw new NotSupportedException("Transactions are not supported by this OleDb stand-in.");
-        }
-
-        public override void ChangeDatabase(string databaseName)
-        {
-            throw new NotSupportedException();
-        }
-
         /// <summary>
-        /// Only OleDbSchemaGuid.Tables: one row per table (TABLE_TYPE "TABLE") or view ("VIEW"),
-        /// columns TABLE_CATALOG, TABLE_SCHEMA, TABLE_NAME, TABLE_TYPE. Restrictions 2 (name) and 3
-        /// (type) are applied.
+        /// Only OleDbSchemaGuid.Tables: one row per table (TABLE_TYPE "TABLE"), columns
+        /// TABLE_CATALOG, TABLE_SCHEMA, TABLE_NAME, TABLE_TYPE. Restriction 3 (type) is applied.
         /// </summary>
         public DataTable GetOleDbSchemaTable(Guid schema, object[] restrictions)
         {
             if (schema != OleDbSchemaGuid.Tables)
                 throw new NotSupportedException("Only OleDbSchemaGuid.Tables is supported.");
-            string nameFilter = null;
             string typeFilter = null;
-            if (restrictions != null && restrictions.Length > 2)
-                nameFilter = restrictions[2] as string;
             if (restrictions != null && restrictions.Length > 3)
                 typeFilter = restrictions[3] as string;
 
@@ -196,19 +123,15 @@ namespace System.Data.OleDb
             table.Columns.Add("TABLE_TYPE", typeof(string));
             using (SqliteCommand cmd = Inner.CreateCommand())
             {
-                cmd.CommandText = "SELECT name, type FROM sqlite_master WHERE type IN ('table', 'view') " +
+                cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table' " +
                                   "AND name NOT LIKE 'sqlite!_%' ESCAPE '!' ORDER BY name";
                 using (SqliteDataReader r = cmd.ExecuteReader())
                 {
                     while (r.Read())
                     {
-                        string name = r.GetString(0);
-                        string type = r.GetString(1) == "view" ? "VIEW" : "TABLE";
-                        if (nameFilter != null && !string.Equals(nameFilter, name, StringComparison.OrdinalIgnoreCase))
+                        if (typeFilter != null && !string.Equals(typeFilter, "TABLE", StringComparison.OrdinalIgnoreCase))
                             continue;
-                        if (typeFilter != null && !string.Equals(typeFilter, type, StringComparison.OrdinalIgnoreCase))
-                            continue;
-                        table.Rows.Add(DBNull.Value, DBNull.Value, name, type);
+                        table.Rows.Add(DBNull.Value, DBNull.Value, r.GetString(0), "TABLE");
                     }
                 }
             }
@@ -274,49 +197,6 @@ namespace System.Data.OleDb
                     result[key] = value;
             }
             return result;
-        }
-
-        // Paths written for Windows may differ in letter case from the files on disk.
-        private static string ResolvePath(string path)
-        {
-            if (File.Exists(path))
-                return path;
-            string full;
-            try
-            {
-                full = Path.GetFullPath(path);
-            }
-            catch (Exception)
-            {
-                return path;
-            }
-            string current = "/";
-            foreach (string part in full.Split('/'))
-            {
-                if (part.Length == 0)
-                    continue;
-                string next = Path.Combine(current, part);
-                if (!File.Exists(next) && !Directory.Exists(next))
-                {
-                    string match = null;
-                    if (Directory.Exists(current))
-                    {
-                        foreach (string entry in Directory.GetFileSystemEntries(current))
-                        {
-                            if (string.Equals(Path.GetFileName(entry), part, StringComparison.OrdinalIgnoreCase))
-                            {
-                                match = entry;
-                                break;
-                            }
-                        }
-                    }
-                    if (match == null)
-                        return path;
-                    next = match;
-                }
-                current = next;
-            }
-            return current;
         }
     }
 }

@@ -2,7 +2,7 @@
 // Fill reads the SelectCommand into a DataTable; Update writes the added, modified and deleted
 // rows back to the one table that SelectCommand reads, as the statements an attached
 // OleDbCommandBuilder derives. The tables have no primary key, so a row is found again by the
-// SQLite rowid read alongside it in Fill, or else by all of its original values.
+// SQLite rowid read alongside it in Fill.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -25,11 +25,6 @@ namespace System.Data.OleDb
 
         public OleDbDataAdapter()
         {
-        }
-
-        public OleDbDataAdapter(OleDbCommand selectCommand)
-        {
-            SelectCommand = selectCommand;
         }
 
         public OleDbCommand SelectCommand { get; set; }
@@ -232,7 +227,7 @@ namespace System.Data.OleDb
                             marks.Append(", ");
                         }
                         names.Append(Builder.Quote(c.ColumnName));
-                        marks.Append(AddParameter(cmd, CurrentValue(row, c)));
+                        marks.Append(AddParameter(cmd, row[c, DataRowVersion.Current]));
                     }
                     if (columns.Count == 0)
                         sql.Append("INSERT INTO ").Append(quotedTable).Append(" DEFAULT VALUES");
@@ -253,7 +248,7 @@ namespace System.Data.OleDb
                         if (i > 0)
                             sql.Append(", ");
                         sql.Append(Builder.Quote(columns[i].ColumnName)).Append(" = ")
-                           .Append(AddParameter(cmd, CurrentValue(row, columns[i])));
+                           .Append(AddParameter(cmd, row[columns[i], DataRowVersion.Current]));
                     }
                 }
                 else
@@ -261,43 +256,18 @@ namespace System.Data.OleDb
                     sql.Append("DELETE FROM ").Append(quotedTable);
                 }
 
+                string what = row.RowState == DataRowState.Deleted ? "DeleteCommand" : "UpdateCommand";
                 RowKey key;
-                if (keys.TryGetValue(row, out key) && string.Equals(key.Table, table, StringComparison.OrdinalIgnoreCase))
-                {
-                    sql.Append(" WHERE rowid = ").Append(AddParameter(cmd, key.RowId));
-                }
-                else
-                {
-                    // Optimistic concurrency: the first row still holding all the original values.
-                    sql.Append(" WHERE rowid = (SELECT rowid FROM ").Append(quotedTable).Append(" WHERE 1 = 1");
-                    foreach (DataColumn c in columns)
-                    {
-                        string name = Builder.Quote(c.ColumnName);
-                        object original = row[c, DataRowVersion.Original];
-                        if (original is DBNull)
-                            sql.Append(" AND ").Append(name).Append(" IS NULL");
-                        else
-                            sql.Append(" AND ").Append(name).Append(" = ").Append(AddParameter(cmd, original));
-                    }
-                    sql.Append(" LIMIT 1)");
-                }
+                if (!keys.TryGetValue(row, out key) || !string.Equals(key.Table, table, StringComparison.OrdinalIgnoreCase))
+                    throw new InvalidOperationException("Dynamic SQL generation for the " + what + " is not supported against a SelectCommand that does not return any key column information.");
+                sql.Append(" WHERE rowid = ").Append(AddParameter(cmd, key.RowId));
                 cmd.CommandText = sql.ToString();
                 if (cmd.ExecuteNonQuery() == 0)
                 {
-                    string what = row.RowState == DataRowState.Deleted ? "DeleteCommand" : "UpdateCommand";
                     throw new DBConcurrencyException("Concurrency violation: the " + what + " affected 0 of the expected 1 records.", null, new DataRow[] { row });
                 }
                 return 0;
             }
-        }
-
-        // A Yes/No column is never NULL in Access: an empty one is written as false.
-        private static object CurrentValue(DataRow row, DataColumn column)
-        {
-            object v = row[column, DataRowVersion.Current];
-            if (v is DBNull && column.DataType == typeof(bool))
-                return false;
-            return v;
         }
 
         private static string AddParameter(SqliteCommand cmd, object value)

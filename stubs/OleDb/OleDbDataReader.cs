@@ -1,6 +1,6 @@
 // Stand-in for System.Data.OleDb (the Jet/ACE engine) that hands the work to SQLite.
 // Values are read in SQLite's storage form (long, double, text, blob) and then shaped by the
-// column's declared type: int -> Int32, bit/boolean -> Boolean, single/double/real -> Double,
+// column's declared type: int -> Int32, bit/boolean -> Boolean, double/real -> Double,
 // text -> String. Typed getters throw InvalidCastException on NULL and on text that is not a
 // number, and convert any stored number to the type asked for.
 using System;
@@ -13,7 +13,7 @@ namespace System.Data.OleDb
 {
     public sealed class OleDbDataReader : DbDataReader
     {
-        private enum ColumnKind { None, Boolean, Int32, Int64, Double, String, DateTime, Blob }
+        private enum ColumnKind { None, Boolean, Int32, Double, String }
 
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
@@ -51,26 +51,19 @@ namespace System.Data.OleDb
             onRow = false;
         }
 
+        // The declared types of the schema scripts (int, double, bit, text) and of the code's own
+        // CREATE TABLE and ALTER TABLE statements (INT, REAL, BOOLEAN, TEXT).
         private static ColumnKind KindOf(string declared)
         {
             string t = (declared ?? "").ToUpperInvariant();
-            if (t.Length == 0)
-                return ColumnKind.None;
-            if (t.Contains("BOOL") || t.StartsWith("BIT") || t.Contains("YESNO") || t.Contains("LOGICAL"))
+            if (t == "BIT" || t == "BOOLEAN")
                 return ColumnKind.Boolean;
-            if (t.Contains("CHAR") || t.Contains("TEXT") || t.Contains("CLOB") || t.Contains("MEMO") || t.Contains("STRING") || t.Contains("NOTE"))
+            if (t == "TEXT")
                 return ColumnKind.String;
-            if (t.Contains("BIGINT") || t.Contains("INT64"))
-                return ColumnKind.Int64;
-            if (t.Contains("INT") || t.Contains("LONG") || t.Contains("SHORT") || t.Contains("BYTE") || t.Contains("COUNTER"))
+            if (t == "INT")
                 return ColumnKind.Int32;
-            if (t.Contains("REAL") || t.Contains("FLOA") || t.Contains("DOUB") || t.Contains("SINGLE") || t.Contains("NUM")
-                || t.Contains("DEC") || t.Contains("CURRENCY") || t.Contains("MONEY"))
+            if (t == "REAL" || t == "DOUBLE")
                 return ColumnKind.Double;
-            if (t.Contains("DATE") || t.Contains("TIME"))
-                return ColumnKind.DateTime;
-            if (t.Contains("BLOB") || t.Contains("BINARY") || t.Contains("IMAGE"))
-                return ColumnKind.Blob;
             return ColumnKind.None;
         }
 
@@ -107,7 +100,7 @@ namespace System.Data.OleDb
         {
             if (inner.IsDBNull(c))
                 return null;
-            if (kind == ColumnKind.String || kind == ColumnKind.DateTime)
+            if (kind == ColumnKind.String)
             {
                 try { return inner.GetString(c); } catch (InvalidCastException) { }
             }
@@ -318,11 +311,8 @@ namespace System.Data.OleDb
             {
                 case ColumnKind.Boolean: return typeof(bool);
                 case ColumnKind.Int32: return typeof(int);
-                case ColumnKind.Int64: return typeof(long);
                 case ColumnKind.Double: return typeof(double);
                 case ColumnKind.String: return typeof(string);
-                case ColumnKind.DateTime: return typeof(DateTime);
-                case ColumnKind.Blob: return typeof(byte[]);
             }
             return null;
         }
@@ -352,15 +342,6 @@ namespace System.Data.OleDb
                         return ((long)v).ToString(Inv);
                     if (v is double)
                         return ((double)v).ToString("R", Inv);
-                    return v;
-                case ColumnKind.DateTime:
-                    DateTime dt;
-                    if (v is string && DateTime.TryParse((string)v, Inv, DateTimeStyles.None, out dt))
-                        return dt;
-                    if (v is double)
-                        return DateTime.FromOADate((double)v);
-                    return v;
-                case ColumnKind.Int64:
                     return v;
             }
             // Int32 columns and expressions: integers as Int32 where they fit.

@@ -77,7 +77,7 @@ namespace Formula.Tests
             // A connection handed in serves the calls after it.
             string other = Sample.NewFolder();
             Sample.Create(other, 2);
-            data.setConnection(new formula::System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + other + "\\Main.mdb"));
+            data.setConnection(new formula::System.Data.OleDb.OleDbConnection { ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + other + "\\Main.mdb" });
             data.eseguiNonQuery("UPDATE Cans SET Description = 'Tiny' WHERE ID = 1");
             Assert.Equal("Tiny", data.eseguiScalare("SELECT Description FROM Cans WHERE ID = 1"));
             data.setDbPath(dir + "\\Main.mdb");
