@@ -92,30 +92,20 @@ namespace System.Data.OleDb
             AccessSql.Result sql = AccessSql.Translate(commandText);
             int listStart;
             sourceTable = AccessSql.SourceTable(sql.Sql, out listStart);
+            int hidden = 0;
             if (listStart >= 0)
             {
-                AccessSql.Result withRowId = new AccessSql.Result();
-                withRowId.Sql = sql.Sql.Substring(0, listStart) + " rowid AS [__oledb_rowid]," + sql.Sql.Substring(listStart);
-                withRowId.ParameterCount = sql.ParameterCount;
-                SqliteCommand c = CreateSqliteCommand(withRowId, "Fill");
-                try
-                {
-                    return new OleDbDataReader(c.ExecuteReader(), c, connection, CommandBehavior.Default, 1);
-                }
-                catch
-                {
-                    c.Dispose();
-                    throw;
-                }
+                sql.Sql = sql.Sql.Substring(0, listStart) + " rowid AS [__oledb_rowid]," + sql.Sql.Substring(listStart);
+                hidden = 1;
             }
-            SqliteCommand plain = CreateSqliteCommand(sql, "Fill");
+            SqliteCommand c = CreateSqliteCommand(sql, "Fill");
             try
             {
-                return new OleDbDataReader(plain.ExecuteReader(), plain, connection, CommandBehavior.Default, 0);
+                return new OleDbDataReader(c.ExecuteReader(), c, connection, CommandBehavior.Default, hidden);
             }
             catch
             {
-                plain.Dispose();
+                c.Dispose();
                 throw;
             }
         }

@@ -115,12 +115,15 @@ namespace System.Data.OleDb
             string typeFilter = null;
             if (restrictions != null && restrictions.Length > 3)
                 typeFilter = restrictions[3] as string;
+            bool tables = typeFilter == null || string.Equals(typeFilter, "TABLE", StringComparison.OrdinalIgnoreCase);
 
             DataTable table = new DataTable("Tables");
             table.Columns.Add("TABLE_CATALOG", typeof(string));
             table.Columns.Add("TABLE_SCHEMA", typeof(string));
             table.Columns.Add("TABLE_NAME", typeof(string));
             table.Columns.Add("TABLE_TYPE", typeof(string));
+            if (!tables)
+                return table;
             using (SqliteCommand cmd = Inner.CreateCommand())
             {
                 cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table' " +
@@ -128,11 +131,7 @@ namespace System.Data.OleDb
                 using (SqliteDataReader r = cmd.ExecuteReader())
                 {
                     while (r.Read())
-                    {
-                        if (typeFilter != null && !string.Equals(typeFilter, "TABLE", StringComparison.OrdinalIgnoreCase))
-                            continue;
                         table.Rows.Add(DBNull.Value, DBNull.Value, r.GetString(0), "TABLE");
-                    }
                 }
             }
             table.AcceptChanges();
