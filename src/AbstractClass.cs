@@ -156,6 +156,16 @@ namespace Formula
                 // path.
                 _parent.Add(Livello);
                 Livello.save();
+                // The clone reads its own records from the copied folder, as LoadAll does.
+                Livello.cansAss.loadCansAss();
+                if (Livello is IntermediateLevel)
+                {
+                    ((IntermediateLevel)Livello).nextLevels.LoadAll();
+                }
+                else
+                {
+                    ((LastLevel)Livello).formulas.loadFormulas();
+                }
         }
 
         /// <summary>

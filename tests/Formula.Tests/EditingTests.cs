@@ -146,6 +146,25 @@ namespace Formula.Tests
             Assert.Equal("T1=1;2;", Formulas(c2));
         }
 
+        [Fact]
+        public void ClonesKeepTheirRecordsThroughSaveAll()
+        {
+            string dir = Sample.NewFolder();
+            DbStructure s = Sample.Create(dir, 3);
+            A(s).CloneLevel();
+            Sample.Last(s).CloneLevel();
+            s.saveAll();
+
+            s = Sample.Load(dir);
+            LevelsCollection levels = Sample.Last(s).parent;
+            LastLevel clone = (LastLevel)levels[levels.search("CopyOf_L")];
+            Assert.Equal("K1=1;10.5;2;3; K2=2;7;", Formulas(clone));
+            Assert.Single(clone.cansAss);
+            IntermediateLevel a = (IntermediateLevel)s.firstLevels[s.firstLevels.search("CopyOf_A1")];
+            Assert.Single(a.cansAss);
+            Assert.Equal("K1=1;10.5;2;3; K2=2;7;", Formulas((LastLevel)a.nextLevels[a.nextLevels.search("L")]));
+        }
+
         // J7
         [Fact]
         public void ColorantsAndBasesAreMaintainedThroughTheLevels()
