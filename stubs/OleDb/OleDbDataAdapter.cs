@@ -48,12 +48,7 @@ namespace System.Data.OleDb
             if (dataTable == null)
                 throw new ArgumentNullException("dataTable");
             OleDbConnection connection = Connection;
-            bool opened = false;
-            if (connection.State != ConnectionState.Open)
-            {
-                connection.Open();
-                opened = true;
-            }
+            bool opened = OpenIfClosed(connection);
             try
             {
                 string source;
@@ -175,12 +170,7 @@ namespace System.Data.OleDb
             }
 
             OleDbConnection connection = Connection;
-            bool opened = false;
-            if (connection.State != ConnectionState.Open)
-            {
-                connection.Open();
-                opened = true;
-            }
+            bool opened = OpenIfClosed(connection);
             try
             {
                 List<long> newIds = new List<long>();
@@ -205,6 +195,15 @@ namespace System.Data.OleDb
                 if (opened)
                     connection.Close();
             }
+        }
+
+        // Opens a closed connection; true when it did, so the caller closes it again.
+        private static bool OpenIfClosed(OleDbConnection connection)
+        {
+            if (connection.State == ConnectionState.Open)
+                return false;
+            connection.Open();
+            return true;
         }
 
         // Runs one row's statement; returns the rowid of an inserted row.
