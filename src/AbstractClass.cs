@@ -1078,10 +1078,9 @@ namespace Formula
             else
                 globalVariables.GdataAccess.setDbPath(this.parent.path + "\\" + "Key.mdb");
 
-            // An existing row is detected by a non-empty Code; a row with an empty Code is treated
-            // as missing and a new one is inserted.
+            // An existing row is detected by its ID, whatever its Code holds.
             object check_id = globalVariables.GdataAccess.eseguiScalare("SELECT Code FROM SF WHERE ID=" + this.ID);
-            if (check_id != null && check_id.ToString().Length > 0)
+            if (check_id != null)
             {
                 globalVariables.GdataAccess.eseguiNonQuery("UPDATE SF SET [ID]=" + this.ID +
                                                                             ", [Code]='" + this.code.Replace("'", "''") +
@@ -1312,7 +1311,10 @@ namespace Formula
             // the pasted formulas are added on top of the reloaded ones.
             this.formulas.Clear();
             this.formulas.loadFormulas();
-            for (int i = 0; i < globalVariables.GFormuleColl.Count; i++)
+            // The clipboard may be this very collection, so only the formulas it holds now are
+            // pasted.
+            int count = globalVariables.GFormuleColl.Count;
+            for (int i = 0; i < count; i++)
             {
                 Formula Formula1 = new Formula();
                 // Each pasted formula gets a fresh ID from this collection, so it does not clash

@@ -824,7 +824,7 @@ namespace Formula
                     if (checkDirty(_FormulaByWeight, value))
                     {
                         _FormulaByWeight = value;
-                        checkPropertyChanged("Formula_byWeight");
+                        checkPropertyChanged("FormulaByWeight");
                     }
                 }
                 catch (Exception ex)
@@ -967,13 +967,14 @@ namespace Formula
                     {
                         // Every text value has its single quotes doubled so it can sit inside a
                         // quoted SQL literal. Float values go through _nfi. Booleans are
-                        // concatenated as True or False. SF4 is not part of this column list.
+                        // concatenated as True or False. SF4 is written only when set, since only the
+                        // newer table layout has that column.
                         sql = "INSERT INTO Bases ([ID], [Code], [Description], [Ext_Code], [SW], [Color], [Cost], [Cost_byWeight], [Price]," +
-                              " [Price_byWeight], [FillPerc], [Unit_ID], [Kind], [Note1], [Note2], [Note3], [SF1], [SF2], [SF3], [Users], [Flags], [BarCode], [Formula], [Formula_byWeight]) VALUES(" +
+                              " [Price_byWeight], [FillPerc], [Unit_ID], [Kind], [Note1], [Note2], [Note3], [SF1], [SF2], [SF3]," + (_sf4 != 0 ? " [SF4]," : "") + " [Users], [Flags], [BarCode], [Formula], [Formula_byWeight]) VALUES(" +
                                 _ID + ", '" + _code.Replace("'", "''") + "', '" + _description.Replace("'", "''") + "', '" + _extCode.Replace("'", "''") + "', " +
                                 _sw.ToString(_nfi) + ", " + _color + ", " + _cost.ToString(_nfi) + ", " + _costByWeight + ", " + _price.ToString(_nfi) + ", " +
                                 _priceByWeight.ToString() + ", " + _fillPerc.ToString(_nfi) + ", " + _unitId + ", " + _kind + ", '" + _note1.Replace("'", "''") +
-                                "', '" + _note2.Replace("'", "''") + "', '" + _note3.Replace("'", "''") + "', " + _sf1 + ", " + _sf2 + ", " + _sf3 + ", " + _users +
+                                "', '" + _note2.Replace("'", "''") + "', '" + _note3.Replace("'", "''") + "', " + _sf1 + ", " + _sf2 + ", " + _sf3 + ", " + (_sf4 != 0 ? _sf4 + ", " : "") + _users +
                                 ", " + _flags + ", '" + _barcode.Replace("'", "''") + "', '" + _FormulaBase.Replace("'", "''") + "', " + _FormulaByWeight + ");";
                     }
                     else
@@ -989,7 +990,7 @@ namespace Formula
                                 ", [Price_byWeight]=" + _priceByWeight + ", [FillPerc]=" + _fillPerc.ToString(_nfi) + ", [Unit_ID]=" + _unitId +
                                 ", [Kind]=" + _kind + ", [Note1]='" + _note1.Replace("'", "''") + "', [Note2]='" + _note2.Replace("'", "''") +
                                 "', [Note3]='" + _note3.Replace("'", "''") + "', [SF1]=" + _sf1 +
-                                ", [SF2]=" + _sf2 + ", [SF3]=" + _sf3 + ", [Users]=" + _users.ToString() + ", [Flags]=" + _flags.ToString() +
+                                ", [SF2]=" + _sf2 + ", [SF3]=" + _sf3 + (_sf4 != 0 || _sf4Original != 0 ? ", [SF4]=" + _sf4 : "") + ", [Users]=" + _users.ToString() + ", [Flags]=" + _flags.ToString() +
                                 ", [BarCode]='" + _barcode.Replace("'", "''") +
                                 "', [Formula]='" + _FormulaBase.Replace("'", "''") + "', [Formula_byWeight]=" + _FormulaByWeight +
                                 " WHERE [ID]=" + _IDOriginal;
@@ -1011,6 +1012,7 @@ namespace Formula
                         else
                             sql += " AND ([SF3]=0 or SF3 Is NULL)";
                     }
+                    globalVariables.GdataAccess.setDbPath(path);
                     globalVariables.GdataAccess.eseguiNonQuery(sql);
                     // After a successful write the record is neither new nor dirty, and its values
                     // become the originals.
@@ -1035,8 +1037,8 @@ namespace Formula
                 if (!_new)
                 {
                     string sql = "";
-                    // The row is matched on the original ID and the original SF1 and SF2 only; SF3
-                    // is not part of this condition. An original value of 0 also matches NULL.
+                    // The row is matched on the original ID and the original SF1 to SF3, as in the
+                    // UPDATE. An original value of 0 also matches NULL.
                     sql = "DELETE * FROM Bases WHERE [ID]=" + _IDOriginal;
                     if (_sf1Original == 0)
                     {
@@ -1053,6 +1055,14 @@ namespace Formula
                     else
                     {
                         sql += " and [SF2] = " + _sf2Original.ToString();
+                    }
+                    if (_sf3Original == 0)
+                    {
+                        sql += " and (SF3 = 0 or SF3 Is NULL)";
+                    }
+                    else
+                    {
+                        sql += " and [SF3] = " + _sf3Original.ToString();
                     }
 
 
@@ -1132,13 +1142,13 @@ namespace Formula
         {
             // isDirty is recomputed against the snapshot every time rather than simply set to
             // true. Setting a field back to its original value therefore clears the flag again.
-            // This only gives correct results after BeginEdit has filled the originals.
+            // The originals are filled by BeginEdit, and by load and save through EndEditIntern.
             isDirty = (_ID != _IDOriginal || _code != _codeOriginal || _description != _descriptionOriginal
                 || _extCode != _extCodeOriginal || _sw != _swOriginal || _color != _colorOriginal || _cost != _costOriginal
                 || _costByWeight != _costByWeightOriginal || _price != _priceOriginal || _priceByWeight != _priceByWeightOriginal 
                 || _fillPerc != _fillPercOriginal || _unitId != _unitIdOriginal || _kind != _kindOriginal || _note1 != _note1Original
                 || _note2 != _note2Original || _note3 != _note3Original || _sf1 != _sf1Original || _sf2 != _sf2Original
-                || _sf3 != _sf3Original || _users != _usersOriginal || _flags != _flagsOriginal || _barcode != _barcodeOriginal
+                || _sf3 != _sf3Original || _sf4 != _sf4Original || _users != _usersOriginal || _flags != _flagsOriginal || _barcode != _barcodeOriginal
                 || _FormulaBase != _FormulaBaseOriginal || _FormulaByWeight != _FormulaByWeightOriginal);
 
             if (d != null) { d(this, new PropertyChangedEventArgs(propName)); }

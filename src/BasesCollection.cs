@@ -372,9 +372,9 @@ namespace Formula
 
             this.RaiseListChangedEvents = true;
             
-            // A single ItemAdded notice stands in for all the suppressed ones and refreshes
-            // isEmpty. On an empty result the index passed is -1.
-            this.BasesCollection_ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemAdded, this.Count - 1));
+            // A single reset stands in for all the suppressed notices, for bound controls and
+            // isEmpty.
+            this.ResetBindings();
         }
 
 		public void cancelAll()
@@ -399,11 +399,17 @@ namespace Formula
 			// item.
 			globalVariables.GdataAccess.setDbPath(this.path);
 			globalVariables.GdataAccess.OpenStaticConnection();
-			foreach (Base b in this)
+			try
 			{
-				b.save();
+				foreach (Base b in this)
+				{
+					b.save();
+				}
 			}
-			globalVariables.GdataAccess.CloseStaticConnection();
+			finally
+			{
+				globalVariables.GdataAccess.CloseStaticConnection();
+			}
 
 		
 		}
@@ -636,7 +642,7 @@ namespace Formula
             for (int i = 0; i < this.Count; i++)
             {
                 if (this[i].code == code && this[i].sf1 == sf1) 
-                    return float.Parse(this[i].note1);
+                    return float.Parse(this[i].note1, _nfi);
             }
             // 1.0 is the neutral value when no base matches both the code and sf1.
             return 1.0f; 

@@ -878,9 +878,8 @@ namespace Formula
                     }
                     else
                     {
-                        // The WHERE clause uses the ID from the BeginEdit snapshot, so the row can
-                        // be found even when the ID itself was edited. If BeginEdit was never
-                        // called, the snapshot ID is 0.
+                        // The WHERE clause uses the ID from the snapshot that BeginEdit, load and
+                        // save take, so the row can be found even when the ID itself was edited.
                         strCmd = "UPDATE Cans SET " +
                                 " [ID]=" + _ID +
                                 ", [Code]='" + _code.Replace("'", "''") + "'" +
@@ -910,8 +909,8 @@ namespace Formula
                                 " WHERE [ID]=" + _IDOriginal;
                     }
 
-                    // Unlike load and delete, this does not call setDbPath, so the write goes to
-                    // whichever database was set last.
+                    // Like load and delete, the write goes to this record's database.
+                    globalVariables.GdataAccess.setDbPath(path);
                     globalVariables.GdataAccess.eseguiNonQuery(strCmd);
 
                     // After a successful write the record is no longer new and no longer dirty. If

@@ -741,13 +741,14 @@ namespace Formula
                             // example 1.5 and never 1,5, whatever the machine's regional settings.
                             // Booleans concatenate as True or False, and single quotes in the
                             // barcode are doubled so the string literal stays closed.
-                            printQUERY = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
+                            printQUERY = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [Unit_ID], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
                                                "VALUES(" + this._canID + ", " +
                                                this._baseID + ", " +
                                                this._cost.ToString(_nfi) + ", " +
                                                this._costByWeight + ", " +
                                                this._price.ToString(_nfi) + ", " +
                                                this._priceByWeight + ", " +
+                                               this._unitId + ", " +
                                                this._bfQuantity.ToString(_nfi) + ", " +
                                                this._bfByWeight + ", " +
                                                this._bfAll + ", " +
@@ -760,13 +761,14 @@ namespace Formula
                         }
                         else
                         {
-                            printQUERY = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
+                            printQUERY = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [Unit_ID], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
                                                "VALUES(" + this._canID + ", " +
                                                this._baseID + ", " +
                                                this._cost.ToString(_nfi) + ", " +
                                                this._costByWeight + ", " +
                                                this._price.ToString(_nfi) + ", " +
                                                this._priceByWeight + ", " +
+                                               this._unitId + ", " +
                                                0 + ", " +
                                                this._bfByWeight + ", " +
                                                 false + ", " +
@@ -782,10 +784,9 @@ namespace Formula
                     {
                         if (_ISbaseQuantity == true)
                         {
-                            // The WHERE clause uses the key values captured by BeginEdit, not the
-                            // current ones, so changing canID or baseID in an edit moves the
-                            // existing row instead of matching nothing. This relies on BeginEdit
-                            // having run since the last load or save.
+                            // The WHERE clause uses the key values captured by BeginEdit, load or
+                            // save, not the current ones, so changing canID or baseID in an edit
+                            // moves the existing row instead of matching nothing.
                             printQUERY =    "UPDATE Cans_Ass SET " +
                                             " [Can_ID]=" + this._canID +
                                             ", [Base_ID]=" + this._baseID +
@@ -793,6 +794,7 @@ namespace Formula
                                             ", [Cost_byWeight]=" + this._costByWeight +
                                             ", [Price]=" + this._price.ToString(_nfi) +
                                             ", [Price_byWeight]=" + this._priceByWeight +
+                                            ", [Unit_ID]=" + this._unitId +
                                             ", [BF_Quantity]=" + this._bfQuantity.ToString(_nfi) +
                                             ", [BF_byWeight]=" + this._bfByWeight +
                                             ", [BF_All]=" + this._bfAll +  
@@ -814,6 +816,7 @@ namespace Formula
                                             ", [Cost_byWeight]=" + this._costByWeight +
                                             ", [Price]=" + this._price.ToString(_nfi) +
                                             ", [Price_byWeight]=" + this._priceByWeight +
+                                            ", [Unit_ID]=" + this._unitId +
                                             ", [BF_Quantity]=" + 0 +
                                             ", [BF_byWeight]=" + this._bfByWeight +
                                             ", [BF_All]=" + false +
@@ -831,6 +834,7 @@ namespace Formula
 
                     // The flags are cleared only after the statement has run, so if the command
                     // throws, the object stays dirty and a later save tries again.
+                    globalVariables.GdataAccess.setDbPath(path);
                     globalVariables.GdataAccess.eseguiNonQuery(printQUERY);
                     EndEditIntern();
                 }

@@ -227,9 +227,9 @@ namespace Formula
             }
 			
             this.RaiseListChangedEvents = true;
-            // Raised by hand because events were off while loading; it also updates _isEmpty. With
-            // an empty table the index passed is -1.
-            CansAssCollection_ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemAdded, this.Count-1));
+            // Raised because events were off while loading; the reset reaches bound controls and
+            // updates _isEmpty.
+            this.ResetBindings();
         }
 
         /// <summary>
@@ -272,12 +272,18 @@ namespace Formula
 
                 globalVariables.GdataAccess.setDbPath(this.path);
                 globalVariables.GdataAccess.OpenStaticConnection();
-
-                foreach (CansAss ca in this)
+                try
                 {
-                    ca.saveAsNew();
+
+                    foreach (CansAss ca in this)
+                    {
+                        ca.saveAsNew();
+                    }
                 }
-                globalVariables.GdataAccess.CloseStaticConnection();
+                finally
+                {
+                    globalVariables.GdataAccess.CloseStaticConnection();
+                }
             }
         }
 
@@ -292,17 +298,23 @@ namespace Formula
                 // One shared connection is opened for the whole loop and closed after the last
                 // item is saved.
                 globalVariables.GdataAccess.OpenStaticConnection();
+                try
+                {
 
-                foreach (CansAss ca in this)
-                {                    
-                    //verifica se il record deve essere di base o finiti, per il momento avendo a disposizione solo l'interfaccia opposta si setta il campo a zero
-                    if (ca.ISbaseQuantity)
-                        ca.fpQuantity = 0;
-                    else
-                        ca.bfQuantity = 0;
-                    ca.save();                    
+                    foreach (CansAss ca in this)
+                    {                    
+                        //verifica se il record deve essere di base o finiti, per il momento avendo a disposizione solo l'interfaccia opposta si setta il campo a zero
+                        if (ca.ISbaseQuantity)
+                            ca.fpQuantity = 0;
+                        else
+                            ca.bfQuantity = 0;
+                        ca.save();                    
+                    }
                 }
-                globalVariables.GdataAccess.CloseStaticConnection();
+                finally
+                {
+                    globalVariables.GdataAccess.CloseStaticConnection();
+                }
             }
         }
         

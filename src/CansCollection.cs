@@ -128,10 +128,9 @@ namespace Formula
             dr.Close();
 
             this.RaiseListChangedEvents = true;
-            // No event was raised during the load, so the handler is called by hand to set the
-            // empty flag from the final Count. With zero rows the index passed is -1; the handler
-            // only reads Count.
-            this.CansCollection_ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemAdded, this.Count - 1));
+            // No event was raised during the load, so one reset tells bound controls to reread the
+            // list, and the handler sets the empty flag from the final Count.
+            this.ResetBindings();
         }
 
         public void cancelAll()
@@ -149,14 +148,20 @@ namespace Formula
         public void saveAll()
         {
             // One shared connection is held open for the whole loop so that each save does not
-            // open its own; it is closed only when every save returns without throwing.
+            // open its own; it is closed even when a save throws.
             globalVariables.GdataAccess.setDbPath(this.path);
             globalVariables.GdataAccess.OpenStaticConnection();
-            foreach (Can cur in this)
+            try
             {
-                cur.save();
+                foreach (Can cur in this)
+                {
+                    cur.save();
+                }
             }
-            globalVariables.GdataAccess.CloseStaticConnection();
+            finally
+            {
+                globalVariables.GdataAccess.CloseStaticConnection();
+            }
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace Formula
 			
 		public Component(long ID, string code, string description, string extCode, float sw, long color, float cost, bool costByWeight, float price, bool priceByWeight, long unitId, long kind,
 			string note1, string note2, string note3, long sf1, long sf2, long sf3, long sf4, long users, long flags) : this(ID, code, description, extCode, sw, color, cost, costByWeight, price, priceByWeight, 
-			unitId, kind, note1, note2, note3, sf1, sf2, sf3, 0, users, flags, "") {}
+			unitId, kind, note1, note2, note3, sf1, sf2, sf3, sf4, users, flags, "") {}
 
 		public Component(long ID, string code, string description, string extCode, float sw, long color, float cost, bool costByWeight, float price, bool priceByWeight, long unitId, long kind,
 			string note1, string note2, string note3, long sf1, long sf2, long sf3, long sf4, long users, long flags, string barcode) {
@@ -536,6 +536,7 @@ namespace Formula
 								_barcode.Replace("'","''"), "' WHERE [ID]=", 
 								_IDOriginal});
 						}
+						globalVariables.GdataAccess.setDbPath(path);
 						globalVariables.GdataAccess.eseguiNonQuery(sql);
 					}
 					EndEditIntern();

@@ -201,11 +201,9 @@ namespace Formula
             }
 
             oleDataReader.Close();
-            // Only the private handler is called here to refresh _isEmpty; bound controls get no
-            // notification. The index is -1 when nothing was loaded.
+            // One reset tells bound controls to reread the list and refreshes _isEmpty.
             this.RaiseListChangedEvents = true;
-            this.ComponentsCollection_ListChanged( this,
-                                        new ListChangedEventArgs(ListChangedType.ItemAdded, this.Count - 1) );
+            this.ResetBindings();
         }
 
         /// <summary>
@@ -232,12 +230,18 @@ namespace Formula
             // component.
             globalVariables.GdataAccess.setDbPath(this.path);
             globalVariables.GdataAccess.OpenStaticConnection();
-
-            foreach (Component componente in this)
+            try
             {
-                componente.save();
+
+                foreach (Component componente in this)
+                {
+                    componente.save();
+                }
             }
-            globalVariables.GdataAccess.CloseStaticConnection();
+            finally
+            {
+                globalVariables.GdataAccess.CloseStaticConnection();
+            }
         }
 
         /// <summary>

@@ -66,6 +66,8 @@ namespace Formula
         private string _sf1Original;
         private string _sf2Original;
         private string _sf3Original;
+        private string _sf4Original;
+        private bool _isMergeOriginal;
         private long _dateOriginal;
         private string _compatibilityOriginal;
         private bool _allowCustomPriceOriginal;
@@ -471,7 +473,7 @@ namespace Formula
         public bool isMerge
         {
             get { return _isMerge; }
-            set { _isMerge = value; }
+            set { _isMerge = value; checkPropertyChanged("isMerge"); }
         }
         public long date
         {
@@ -1079,14 +1081,13 @@ namespace Formula
 
         /// <summary>
         /// Dirty is recomputed by comparing every field with its snapshot from BeginEdit, so
-        /// setting a value back to its original clears dirty again; sf4 and isMerge are not in the
-        /// comparison, so changing only those leaves dirty unchanged.
+        /// setting a value back to its original clears dirty again.
         /// </summary>
         private void checkPropertyChanged(string propName)
         {
             //Controlla se ci sono modifiche rispetto all'originale
             //Se si, imposta il dirty
-            _isDirty = (_ID != _IDOriginal || _updateVersion != _updateVersionOriginal || _revision != _revisionOriginal || _code != _codeOriginal || _description != _descriptionOriginal || _nKeys != _nKeysOriginal || _key1 != _key1Original || _key2 != _key2Original || _key3 != _key3Original || _nSF != _nSFOriginal || _sf1 != _sf1Original || _sf2 != _sf2Original || _sf3 != _sf3Original || _date != _dateOriginal || _compatibility != _compatibilityOriginal || _allowCustomPrice != _allowCustomPriceOriginal || _vat != _vatOriginal || _vat2 != _vat2Original  || _DoublePriceComponents != _DoublePriceComponentsOriginal  || _DoublePriceBases != _DoublePriceBasesOriginal || _PriceDescription1 != _PriceDescription1Original || _PriceDescription2 != _PriceDescription2Original  );
+            _isDirty = (_ID != _IDOriginal || _updateVersion != _updateVersionOriginal || _revision != _revisionOriginal || _code != _codeOriginal || _description != _descriptionOriginal || _nKeys != _nKeysOriginal || _key1 != _key1Original || _key2 != _key2Original || _key3 != _key3Original || _nSF != _nSFOriginal || _sf1 != _sf1Original || _sf2 != _sf2Original || _sf3 != _sf3Original || _sf4 != _sf4Original || _isMerge != _isMergeOriginal || _date != _dateOriginal || _compatibility != _compatibilityOriginal || _allowCustomPrice != _allowCustomPriceOriginal || _vat != _vatOriginal || _vat2 != _vat2Original  || _DoublePriceComponents != _DoublePriceComponentsOriginal  || _DoublePriceBases != _DoublePriceBasesOriginal || _PriceDescription1 != _PriceDescription1Original || _PriceDescription2 != _PriceDescription2Original  );
 
             //Events raise
             if (PropertyChanged != null)
@@ -1130,6 +1131,8 @@ namespace Formula
                 _sf1Original = _sf1;
                 _sf2Original = _sf2;
                 _sf3Original = _sf3;
+                _sf4Original = _sf4;
+                _isMergeOriginal = _isMerge;
                 _dateOriginal = _date;
                 _compatibilityOriginal = _compatibility;
                 _allowCustomPriceOriginal = _allowCustomPrice;
@@ -1187,12 +1190,14 @@ namespace Formula
         }
 
         /// <summary>
-        /// Marks the current values as persisted without taking a new snapshot, so the next
-        /// property change still compares against the old BeginEdit values.
+        /// Marks the current values as persisted; they become the snapshot that the next property
+        /// change compares against.
         /// </summary>
         public void EndEditIntern()
         {
             _new = false;
+            _editing = false;
+            BeginEdit();
             _editing = false;
             _isDirty = false;
         }

@@ -59,10 +59,12 @@ namespace Formula
 
         /// <summary>
         /// Only the database path changes; the prefix and suffix come from the global settings.
+        /// An open static connection keeps its database until CloseStaticConnection.
         /// </summary>
         public void setDbPath(string pDbPath)
         {
-            myConnection.ConnectionString = globalVariables.Settings.stConnPrefix + pDbPath + globalVariables.Settings.stConnSuffix;
+            if (!bIsStaticOpened)
+                myConnection.ConnectionString = globalVariables.Settings.stConnPrefix + pDbPath + globalVariables.Settings.stConnSuffix;
         }
 
         public void setXLSPath(string pXLSPath) {
@@ -397,6 +399,9 @@ namespace Formula
             }
             catch (Exception ex)
             {
+                // No reader exists to close the connection opened above.
+                if (!bIsStaticOpened)
+                    myConnection.Close();
                 throw ex;
             }
             return myDataReader;

@@ -662,7 +662,7 @@ namespace Formula
                         // The level depth from config decides how the tree is walked. For 2 the
                         // top levels are last levels, for 3 there is one intermediate layer, and
                         // for 4 there are two. Any other depth exports no formulas. A cast that
-                        // does not match the real tree throws and ends the whole loop silently.
+                        // does not match the real tree throws, ends the loop and fails the export.
                         switch (config.nSF)
                         {
                             case 2:
@@ -705,7 +705,10 @@ namespace Formula
                         
                     }
                 }
-                catch { }
+                catch
+                {
+                    result = false;
+                }
                 
                 // Aggiorno Max Colonna
                 Utilities.WriteSettingsMaxColumn(pDestinationPath, maxColumn);
@@ -833,7 +836,7 @@ namespace Formula
                         // It would be used only if nSF were not 2, 3 or 4.
                         SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1].ToString() + "],[" + nomiCol[0].ToString() + "],[" + globalVariables.GselectedDbStructure.config.key1.Replace("'", "''") + "],[" + globalVariables.GselectedDbStructure.config.key2.Replace("'", "''") + "],[" +
                         globalVariables.GselectedDbStructure.config.key3.Replace("'", "''") + "],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
-                        pLastLevel.code.Replace("'", "''") + "','" + pSecondLevelDesc.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" + pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + (bs != null ? bs.code.Replace("'", "''") : "") + "','" + qtaBase + "'" + colonne1 + "');";
+                        pLastLevel.code.Replace("'", "''") + "','" + pSecondLevelDesc.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" + pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + (bs != null ? bs.code.Replace("'", "''") : "") + "','" + qtaBase + colonne1 + "');";
 
                         try
                         {
@@ -917,7 +920,7 @@ namespace Formula
                             
                             da.eseguiNonQuery(SQLString);
                         }
-                        catch { }
+                        catch { throw; }
 
                     }
 
@@ -926,6 +929,8 @@ namespace Formula
                 }
                 catch
                 {
+                    // A formula that cannot be written fails the export of the formulas.
+                    throw;
                 }
             }
             

@@ -558,9 +558,7 @@ namespace Formula
                     if (checkDirty(_barCode, value))
                     {
                         _barCode = value;
-                        // The event name is "Barcode", with a capital B, which differs from the
-                        // property name, so bindings listening for "barcode" will not match it.
-                        this.checkPropertyChanged("Barcode");
+                        this.checkPropertyChanged("barcode");
                     }
                 }
                 catch (Exception p_err) { throw p_err; }
@@ -624,6 +622,7 @@ namespace Formula
                 _date = myReader.GetInt32(22);
                 _users = myReader.GetInt32(23);
                 _flags = myReader.GetInt32(24);
+                _barCode = myReader[25].ToString();
 
                 // Fields are assigned directly, without raising events. The loaded record is then
                 // marked as stored and clean. If no row matches, the object keeps its previous
@@ -668,6 +667,7 @@ namespace Formula
                 _date = myReader.GetInt32(22);
                 _users = myReader.GetInt32(23);
                 _flags = myReader.GetInt32(24);
+                _barCode = myReader[25].ToString();
 
                 // Same as the overload above, except that the database path is taken from the
                 // argument.
@@ -887,7 +887,7 @@ namespace Formula
                     strTemp = "";
                 }
             }
-            catch{ }
+            catch (Exception err) { throw err; }
             return myFormulaStruite;
         }
         /// <summary>
@@ -929,7 +929,7 @@ namespace Formula
                 // before saving.
                 this.save(true);
             }
-            catch { }
+            catch (Exception err) { throw err; }
         }
         #endregion
 

@@ -233,11 +233,9 @@ namespace Formula
             }
 
             oleDataReader.Close();
-            // The handler is called directly to refresh _isEmpty; bound controls receive no list
-            // notification.
+            // One reset reaches bound controls and refreshes _isEmpty.
             this.RaiseListChangedEvents = true;
-            this.FormulasCollection_ListChanged(this,
-                                        new ListChangedEventArgs(ListChangedType.ItemAdded, this.Count - 1));
+            this.ResetBindings();
 
         }
 
@@ -272,8 +270,8 @@ namespace Formula
             }
 
             oleDataReader.Close();
-            // _isEmpty is not recomputed after this load.
             this.RaiseListChangedEvents = true;
+            this.ResetBindings();
 
         }
 
@@ -298,11 +296,17 @@ namespace Formula
         {
             // No database path is set here; the path set by the last caller is used.
             globalVariables.GdataAccess.OpenStaticConnection();  
-            foreach (Formula formula in this)
+            try
             {
-                formula.saveAsNew();
+                foreach (Formula formula in this)
+                {
+                    formula.saveAsNew();
+                }
             }
-            globalVariables.GdataAccess.CloseStaticConnection();  
+            finally
+            {
+                globalVariables.GdataAccess.CloseStaticConnection();  
+            }
         }
         /// <summary>
         /// salvataggio di tutti le formule della collezione.
@@ -313,10 +317,15 @@ namespace Formula
             // database.
             globalVariables.GdataAccess.setDbPath(this.path);
             globalVariables.GdataAccess.OpenStaticConnection();  
-            foreach (Formula formula in this)
-              formula.save();
-
-            globalVariables.GdataAccess.CloseStaticConnection();
+            try
+            {
+                foreach (Formula formula in this)
+                  formula.save();
+            }
+            finally
+            {
+                globalVariables.GdataAccess.CloseStaticConnection();
+            }
         }
         /// <summary>
         /// returns a list of strings that contain the keys of the formulas collection.

@@ -27,7 +27,7 @@ namespace Formula
       int _StandardFormWidth = 780;
       string _selectedSystem = "";
       string _PluginClassName = "PluginStandardNITExcel";
-      string _PluginAssemblyPath = "Application.StartupPath + \\Plugins";
+      string _PluginAssemblyPath = System.Windows.Forms.Application.StartupPath + "\\Plugins";
 
       bool _HomeButtonsVisible = false;
       Point _FormLocation = new Point(0,0);
@@ -245,7 +245,7 @@ namespace Formula
          _StandardFormWidth = 780;
          _selectedSystem = "";
          _PluginClassName = "PluginStandardNITExcel";
-         _PluginAssemblyPath = "Application.StartupPath + \\Plugins";
+         _PluginAssemblyPath = System.Windows.Forms.Application.StartupPath + "\\Plugins";
 
          _HomeButtonsVisible = false;
          _FormLocation = new Point(0, 0);

@@ -586,7 +586,9 @@ namespace Formula
                     // set of values back into the node's object.
                     _doUpdateEvent = false;
                     CansAss l_cansAss = (CansAss)pTreeNode.Tag;
-                    l_cansAss.load(l_cansAss.canID, l_cansAss.baseID);
+                    // Unsaved edits are kept; only a clean link is read again from the database.
+                    if (!l_cansAss.isDirty)
+                        l_cansAss.load(l_cansAss.canID, l_cansAss.baseID);
                     int l_cans = globalVariables.GselectedDbStructure.cans.search(pTreeNode.Text);
                     l_cansAss.canID = globalVariables.GselectedDbStructure.cans[l_cans].ID;
                     int l_base = globalVariables.GselectedDbStructure.bases.search(pTreeNode.Parent.Text);

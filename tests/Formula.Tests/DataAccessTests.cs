@@ -49,6 +49,8 @@ namespace Formula.Tests
         {
             string dir;
             DataAccess data = OpenMain(out dir);
+            // A query that fails leaves the connection closed for the next one.
+            Assert.ThrowsAny<Exception>(() => data.restituisciDataReader("SELECT * FROM Missing"));
             ArrayList codes = data.caricaListaPrimoCampo("SELECT Code FROM Bases ORDER BY ID");
             Assert.Equal(new object[] { "BW", "BD" }, codes.ToArray());
             ArrayList rows = data.caricaListaTuttiCampi("SELECT ID, Code FROM Cans ORDER BY ID");

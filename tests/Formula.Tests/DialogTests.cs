@@ -86,6 +86,27 @@ namespace Formula.Tests
         }
 
         [Fact]
+        public void AnEditKeptWhenAnotherCanIsClickedIsSaved()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 2);
+            frmCansAss form = Open(dir);
+            Control<Button>(form, "btnProcess").PerformClick();
+            TreeView tree = Control<TreeView>(form, "treeView1");
+            TreeNode white = Child(tree.Nodes.Cast<TreeNode>().Last(), "BW");
+            Mouse(tree, "OnNodeMouseClick", Child(white, "1L"), 1);
+            Control<UnitRichTextBox>(form, "utPrice").Number = 7.25;
+            Mouse(tree, "OnNodeMouseClick", Child(white, "5L"), 1);
+            Mouse(tree, "OnNodeMouseClick", Child(white, "1L"), 1);
+            Assert.Equal(7.25, Control<UnitRichTextBox>(form, "utPrice").Number);
+            Control<Button>(form, "btnSave").PerformClick();
+            form.Close();
+
+            LastLevel last = Sample.Last(Sample.Load(dir));
+            Assert.Equal(7.25f, last.cansAss[last.cansAss.search(1, 1)].price);
+        }
+
+        [Fact]
         public void EachGroupByBoxAppliesToItsOwnLevel()
         {
             string dir = Sample.NewFolder();

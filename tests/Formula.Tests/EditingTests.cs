@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Formula;
 using Xunit;
@@ -123,6 +124,16 @@ namespace Formula.Tests
             Assert.Equal(new[] { "", "P" }, new[] { last.formulas[1].extCode, empty.formulas[0].extCode });
             Assert.Equal(new object[] { 1, 9.5f }, new object[] { last.cansAss.Count, last.cansAss[0].price });
             Assert.Equal(new object[] { 1, 1L, 7f }, new object[] { empty.cansAss.Count, empty.cansAss[0].baseID, empty.cansAss[0].price });
+
+            // Pasted into the level they were copied from, the associations stay and the formulas
+            // are doubled.
+            last.CopyCansAss();
+            last.PasteCansAss();
+            last.copyFormule();
+            last.pasteFormule();
+            last = Sample.Last(Sample.Load(dir));
+            Assert.Equal(new object[] { 1, 9.5f }, new object[] { last.cansAss.Count, last.cansAss[0].price });
+            Assert.Equal("K1=1;10.5;2;3; K2=2;7; K1=1;10.5;2;3; K2=2;7;", Formulas(last));
         }
 
         [Fact]
@@ -260,6 +271,13 @@ namespace Formula.Tests
             Assert.Equal(new object[] { "1;30;2;6;", true, "X" }, new object[] { f.formula, f.formulaByWeight, f.extCode });
             ml = f.caricaFormula(false);
             Assert.Equal(new[] { 20d, 3d }, new[] { ml[0].qtaMl, ml[1].qtaMl });
+
+            // A recipe that names no colorant, and a save that fails, are not passed off as done.
+            f.formula = "1;20;9;3;";
+            Assert.ThrowsAny<Exception>(() => f.caricaFormula(false));
+            Formula lost = new Formula();
+            lost.path = dir + "\\Missing.mdb";
+            Assert.ThrowsAny<Exception>(() => lost.salvaFormulaModificata(ml, false));
         }
 
         [Fact]

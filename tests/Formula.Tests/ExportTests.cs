@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using Formula;
 using Xunit;
 
@@ -145,6 +146,24 @@ namespace Formula.Tests
             Assert.Equal(DBNull.Value, k1["R"]);   // the licence stand-in keeps formula colours at -1
             Assert.Equal("7", formulas.Rows[1]["Qty1"]);
             Assert.Equal(s.firstLevels.Count + 2, events);   // one per first level, one per formula
+        }
+
+        [Fact]
+        public void AFormulaThatCannotBeWrittenFailsTheExport()
+        {
+            string xls;
+            DbStructure s = Prepare(3, out xls);
+            ShippedUnits();
+            Utilities.ImpostaPrimaUnit("formula");
+            Utilities.ImpostaPrimaUnit("base");
+            LastLevel last = Sample.Last(s);
+            // A quantity that is no number, or more colorants than the workbook has columns for.
+            foreach (string formula in new[] { "1;x;", string.Concat(Enumerable.Repeat("2;1;", 13)) })
+            {
+                last.formulas[0].formula = formula;
+                last.formulas.saveAll();
+                Assert.False(s.WriteFormulasOnStandardHERO(xls));
+            }
         }
 
         // ExportOnStandardHERO reports "Settings Error" in a MessageBox, which would block here: the

@@ -46,6 +46,12 @@ namespace Formula.Tests
         }
 
         [Fact]
+        public void PlugInsAreLookedForInThePluginsFolderBesideTheProgram()
+        {
+            Assert.Equal(System.Windows.Forms.Application.StartupPath + "\\Plugins", new LabSettings().PluginAssemblyPath);
+        }
+
+        [Fact]
         public void DeleteDoubleSpaceCollapsesRuns()
         {
             Assert.Equal("a b c", Utilities.DeleteDoubleSpace("a     b  c"));

@@ -84,5 +84,43 @@ namespace Formula.Tests
             Assert.Equal(3L, Sample.Last(s).cansAss[0].unitId);
             Assert.Equal(16, Utilities.RestituisciNomiColonneAccess(formulas, "Cans_Ass").Count);
         }
+
+        static Base AddBase(DbStructure s, long sf3, long sf4)
+        {
+            Base b = (Base)s.bases.AddNew();
+            b.ID = 1;
+            b.code = "B" + sf3;
+            b.sf1 = 1;
+            b.sf2 = 1;
+            b.sf3 = sf3;
+            b.sf4 = sf4;
+            return b;
+        }
+
+        /// <summary>The newer Bases layout has SF4 after SF3; bases sharing an ID differ by SF1 to SF3.</summary>
+        [Fact]
+        public void BasesKeepSF4AndAreDeletedByAllTheirLevels()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            string main = dir + "\\Main.mdb";
+            Execute(main, "DROP TABLE Bases");
+            Execute(main, "CREATE TABLE Bases (ID int, Code text, Description text, Ext_Code text, SW double, Color int, Cost double, Cost_byWeight bit NOT NULL DEFAULT 0, Price double, Price_byWeight bit NOT NULL DEFAULT 0, FillPerc double, Unit_ID int, Kind int, Note1 text, Note2 text, Note3 text, SF1 int, SF2 int, SF3 int, SF4 int, Users int, Flags int, BarCode text, Formula text, Formula_byWeight bit NOT NULL DEFAULT 0)");
+            DbStructure s = Sample.Load(dir);
+            AddBase(s, 0, 3);
+            AddBase(s, 2, 0);
+            s.bases.saveAll();
+
+            s = Sample.Load(dir);
+            Assert.Equal(3, s.bases.ItemFromCode("B0").sf4);
+            s.bases.ItemFromCode("B0").sf4 = 4;
+            s.bases.saveAll();
+            s = Sample.Load(dir);
+            s.bases.RemoveAt(s.bases.search("B2"));
+
+            s = Sample.Load(dir);
+            Assert.Single(s.bases);
+            Assert.Equal(4, s.bases[0].sf4);
+        }
     }
 }

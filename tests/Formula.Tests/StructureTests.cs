@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Formula;
 using Xunit;
 
@@ -40,6 +44,40 @@ namespace Formula.Tests
             a.note1 = "";
             a.load();
             Assert.Equal("note 1", a.note1);
+
+            // A formula's own load reads its barcode too.
+            DataAccess data = new DataAccess();
+            data.setDbPath(last.formulas.path);
+            data.eseguiNonQuery("UPDATE Formulas SET Barcode = 'B' || ID");
+            Formula loaded = new Formula();
+            loaded.load(1, last.formulas.path);
+            f.load(2);
+            Assert.Equal(new[] { "B1", "B2" }, new[] { loaded.barcode, f.barcode });
+        }
+
+        static int CountAtLastChange(IBindingList list, Action load)
+        {
+            int count = -1;
+            list.ListChanged += (sender, e) => count = list.Count;
+            load();
+            return count;
+        }
+
+        [Fact]
+        public void LoadsTellBoundListsOfTheirItems()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            DbStructure s = Sample.Load(dir);
+            LastLevel last = Sample.Last(s);
+            Assert.Equal(new[] { 2, 2, 2, 1, 2 }, new[] {
+                CountAtLastChange(s.bases, s.bases.loadBases),
+                CountAtLastChange(s.cans, s.cans.loadCans),
+                CountAtLastChange(s.components, s.components.loadComponents),
+                CountAtLastChange(last.cansAss, last.cansAss.loadCansAss),
+                CountAtLastChange(last.formulas, last.formulas.loadFormulas) });
+            last.formulas.loadFormulasKey();
+            Assert.False(last.formulas.isEmpty);
         }
 
         [Fact]
@@ -66,12 +104,26 @@ namespace Formula.Tests
             dedicated.code = "BW";
             dedicated.description = "White base for brand 5";
             dedicated.sf1 = 5;
+            dedicated.note1 = "1.25";
             s.bases.saveAll();
 
             s.bases.loadDedicatedBases(true, 5);
             Assert.Equal(new[] { "White base for brand 5", "Deep base" }, new[] { s.bases[0].description, s.bases[1].description });
             s.bases.loadGeneralBases();
             Assert.Equal("White base", s.bases.ItemFromID(1).description);
+
+            // The extra specific gravity in Note1 is read with a decimal point whatever the culture.
+            s.bases.loadBases();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.25f, s.bases.getNote1From("BW", 5));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -120,6 +172,70 @@ namespace Formula.Tests
             Assert.Equal(new object[] { "second", -1L }, new object[] { last.formulas[0].note2, last.formulas[0].color });
             Assert.Equal("edited after its insert", last.formulas[last.formulas.search(1, "K3", "", "")].note1);
             Assert.Equal(12f, last.cansAss[last.cansAss.search(2, 2)].price);
+        }
+
+        [Fact]
+        public void RecordsSavedOneByOneGoToTheirOwnDatabase()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            DbStructure s = Sample.Load(dir);
+            LastLevel last = Sample.Last(s);
+            // Each save follows a load that left the shared data access on another database.
+            last.formulas.loadFormulas();
+            Base b = s.bases.ItemFromCode("BW");
+            b.description = "Saved alone";
+            b.save();
+            last.formulas.loadFormulas();
+            Can can = s.cans.ItemFromCode("5L");
+            can.description = "Saved alone";
+            can.save();
+            last.formulas.loadFormulas();
+            Component c = s.components.ItemFromCode("RED");
+            c.description = "Saved alone";
+            c.save();
+            CansAss ca = last.cansAss[0];
+            ca.unitId = 6;
+            CansAss added = new CansAss(2, 2);
+            added.unitId = 5;
+            last.cansAss.Add(added);
+            CansAss finished = new CansAss(1, 2);
+            finished.ISbaseQuantity = false;
+            finished.unitId = 4;
+            last.cansAss.Add(finished);
+            s.bases.loadBases();
+            ca.save();
+            added.save();
+            finished.save();
+
+            s = Sample.Load(dir);
+            Assert.Equal(new[] { "Saved alone", "Saved alone", "Saved alone" },
+                new[] { s.bases.ItemFromID(1).description, s.cans.ItemFromCode("5L").description, s.components.ItemFromID(1).description });
+            last = Sample.Last(s);
+            Assert.Equal(new long[] { 6, 5, 4 }, new[] { last.cansAss[last.cansAss.search(1, 1)].unitId,
+                last.cansAss[last.cansAss.search(2, 2)].unitId, last.cansAss[last.cansAss.search(1, 2)].unitId });
+        }
+
+        [Fact]
+        public void ConfigSavesWhateverChanged()
+        {
+            string dir = Sample.NewFolder();
+            Sample.Create(dir, 3);
+            DbStructure s = Sample.Load(dir);
+            s.config.sf4 = "Shade";
+            s.config.save();
+            s.config.isMerge = true;
+            s.config.save();
+            Config c = Sample.Load(dir).config;
+            Assert.Equal(new object[] { "Shade", true }, new object[] { c.sf4, c.isMerge });
+
+            // A value set back after a save is saved again.
+            c.BeginEdit();
+            c.key3 = "Fan deck";
+            c.save();
+            c.key3 = "Card";
+            c.save();
+            Assert.Equal("Card", Sample.Load(dir).config.key3);
         }
 
         [Fact]
