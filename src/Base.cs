@@ -47,11 +47,11 @@ namespace Formula
         /// Backing delegate for PropertyChanged. checkPropertyChanged raises it only when at least
         /// one handler is attached.
         /// </summary>
-        private PropertyChangedEventHandler d;
+        private PropertyChangedEventHandler _propertyChanged;
         public event PropertyChangedEventHandler PropertyChanged
         {
-            add { d += value; }
-            remove { d -= value; }
+            add { _propertyChanged += value; }
+            remove { _propertyChanged -= value; }
         }
         #endregion
         #region campi globali
@@ -1151,7 +1151,7 @@ namespace Formula
                 || _sf3 != _sf3Original || _sf4 != _sf4Original || _users != _usersOriginal || _flags != _flagsOriginal || _barcode != _barcodeOriginal
                 || _FormulaBase != _FormulaBaseOriginal || _FormulaByWeight != _FormulaByWeightOriginal);
 
-            if (d != null) { d(this, new PropertyChangedEventArgs(propName)); }
+            if (_propertyChanged != null) { _propertyChanged(this, new PropertyChangedEventArgs(propName)); }
         }
 
         #endregion

@@ -267,12 +267,12 @@ namespace Formula
             // Column 19 is named SF4 only in the newer table layout, which has one more numeric
             // column. In that layout barcode, formula and by-weight sit one index later.
             string fieldName = dr.GetName(19);
-            bool fields20 = fieldName.Equals("SF4", StringComparison.OrdinalIgnoreCase);
+            bool bIsSF4 = fieldName.Equals("SF4", StringComparison.OrdinalIgnoreCase);
 
 
             while (dr.Read())
             {
-                if (fields20)
+                if (bIsSF4)
                 {
                     // The second arguments of GetFloat and GetInt32 are the defaults used when a
                     // column is null, for example 1 for column 4, 16777215 for column 5 and 100
@@ -311,7 +311,7 @@ namespace Formula
                 
                 try
                 {
-                    if (fields20)
+                    if (bIsSF4)
                         baseptr.barcode = dr[22].ToString();
                     else
                         baseptr.barcode = dr[21].ToString();
@@ -330,7 +330,7 @@ namespace Formula
 
                 try
                 {
-                    if (fields20)
+                    if (bIsSF4)
                         baseptr.FormulaBase = dr[23].ToString();
                     else
                         baseptr.FormulaBase = dr[22].ToString();
@@ -346,7 +346,7 @@ namespace Formula
                 //rev 4.1.3.1
                 try
                 {
-                    if (fields20)
+                    if (bIsSF4)
                         baseptr.FormulaByWeight = dr.GetBoolean(24);
                     else
                         baseptr.FormulaByWeight = dr.GetBoolean(23);
@@ -704,15 +704,15 @@ namespace Formula
 
         public long FirstFreeID()
         {
-            long l_Pos=0;
+            long l_MaxID=0;
             for (int i = 0; i < this.Count; i++)
             {
-                if (this[i].ID > l_Pos) 
-                    l_Pos = this[i].ID;
+                if (this[i].ID > l_MaxID) 
+                    l_MaxID = this[i].ID;
             }
             // One more than the largest ID in the list, and 1 when the list is empty. Gaps left by
             // deleted items are not reused.
-            return l_Pos + 1;
+            return l_MaxID + 1;
         }
 
         private void BasesCollection_ListChanged(object sender, ListChangedEventArgs e)

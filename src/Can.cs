@@ -52,7 +52,7 @@ namespace Formula
 
         #region Eventi
 
-        PropertyChangedEventHandler h;
+        PropertyChangedEventHandler _propertyChanged;
 
         #endregion
 
@@ -1048,8 +1048,8 @@ namespace Formula
 
             // The handler is raised for every changed property, even when the record becomes clean
             // again.
-            if (h != null)
-                h(this, new PropertyChangedEventArgs(propName));
+            if (_propertyChanged != null)
+                _propertyChanged(this, new PropertyChangedEventArgs(propName));
         }
 
         #endregion
@@ -1066,13 +1066,13 @@ namespace Formula
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                h += value;
+                _propertyChanged += value;
             }
 
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                h -= value;
+                _propertyChanged -= value;
             }
         }
 

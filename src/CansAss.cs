@@ -729,7 +729,7 @@ namespace Formula
                 // repeatedly is harmless.
                 if (this._isDirty || this._new)
                 {
-                    string printQUERY;
+                    string saveQuery;
                     if (this._new)
                     {
                         // A base-quantity row stores FP_Quantity as 0 and FP_All as false whatever
@@ -741,7 +741,7 @@ namespace Formula
                             // example 1.5 and never 1,5, whatever the machine's regional settings.
                             // Booleans concatenate as True or False, and single quotes in the
                             // barcode are doubled so the string literal stays closed.
-                            printQUERY = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [Unit_ID], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
+                            saveQuery = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [Unit_ID], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
                                                "VALUES(" + this._canID + ", " +
                                                this._baseID + ", " +
                                                this._cost.ToString(_nfi) + ", " +
@@ -761,7 +761,7 @@ namespace Formula
                         }
                         else
                         {
-                            printQUERY = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [Unit_ID], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
+                            saveQuery = "INSERT INTO Cans_Ass ([Can_ID], [Base_ID], [Cost], [Cost_byWeight], [Price], [Price_byWeight], [Unit_ID], [BF_Quantity], [BF_byWeight], [BF_All], [FP_Quantity], [FP_byWeight], [FP_All], [Users], [Flags], [BarCode]) " +
                                                "VALUES(" + this._canID + ", " +
                                                this._baseID + ", " +
                                                this._cost.ToString(_nfi) + ", " +
@@ -787,7 +787,7 @@ namespace Formula
                             // The WHERE clause uses the key values captured by BeginEdit, load or
                             // save, not the current ones, so changing canID or baseID in an edit
                             // moves the existing row instead of matching nothing.
-                            printQUERY =    "UPDATE Cans_Ass SET " +
+                            saveQuery =    "UPDATE Cans_Ass SET " +
                                             " [Can_ID]=" + this._canID +
                                             ", [Base_ID]=" + this._baseID +
                                             ", [Cost]=" + this._cost.ToString(_nfi) +
@@ -809,7 +809,7 @@ namespace Formula
                         }
                         else
                         {
-                            printQUERY = "UPDATE Cans_Ass SET " +
+                            saveQuery = "UPDATE Cans_Ass SET " +
                                             " [Can_ID]=" + this._canID +
                                             ", [Base_ID]=" + this._baseID +
                                             ", [Cost]=" + this._cost.ToString(_nfi) +
@@ -835,7 +835,7 @@ namespace Formula
                     // The flags are cleared only after the statement has run, so if the command
                     // throws, the object stays dirty and a later save tries again.
                     globalVariables.GdataAccess.setDbPath(path);
-                    globalVariables.GdataAccess.eseguiNonQuery(printQUERY);
+                    globalVariables.GdataAccess.eseguiNonQuery(saveQuery);
                     EndEditIntern();
                 }
             }
@@ -1136,7 +1136,7 @@ namespace Formula
         private Base GetBase(BasesCollection pBases, out int oPos)
         {
             oPos=0;
-            Base Base=new Base();
+            Base found=new Base();
             try
             {
                 for (int i = 0; i < pBases.Count; i++)
@@ -1144,10 +1144,10 @@ namespace Formula
                     if (this.baseID == pBases[i].ID)
                     {
                         oPos = i;
-                        Base = pBases[i];
+                        found = pBases[i];
                     }
                 }
-                return Base;
+                return found;
             }
             catch (Exception Exc)
             {
@@ -1314,16 +1314,16 @@ namespace Formula
         private Can GetCan(CansCollection pCans, out int oPos)
         {
             oPos = 0;
-            Can Can=new Can();
+            Can found=new Can();
             try
             {
                 for (int i = 0; i < pCans.Count; i++)
                     if (this.canID == pCans[i].ID)
                     {
                         oPos = i;
-                        Can = pCans[i];
+                        found = pCans[i];
                     }
-                return Can;
+                return found;
             }
             catch (Exception Exc)
             {

@@ -439,18 +439,18 @@ namespace Formula
                 // Non devono esserci cansAss con la stessa coppia canId baseId
                 for (int i = this.Count - 1; i >= 0; i--)
                 {
-                    long ca = this[i].canID;
+                    long canId = this[i].canID;
                     // The key is canID and baseID joined as text, e.g. 12 and 3 give "12;3".
-                    String cabaId = ca.ToString() + ";" + this[i].baseID.ToString();
+                    String key = canId.ToString() + ";" + this[i].baseID.ToString();
 
                     for (int j = i - 1; j >= 0; j--)
                     {
-                        long cab = this[j].canID;
-                        String cabId = cab.ToString() + ";" + this[j].baseID.ToString();
+                        long otherCanId = this[j].canID;
+                        String otherKey = otherCanId.ToString() + ";" + this[j].baseID.ToString();
                         // A pair is also rejected when its key starts with "0", meaning canID is
                         // 0.
-                        if (cabaId == cabId || cabId == "00" || cabId.Substring(0, 1) == "0" 
-                            || cabaId == "00" || cabaId.Substring(0, 1) == "0")
+                        if (key == otherKey || otherKey == "00" || otherKey.Substring(0, 1) == "0" 
+                            || key == "00" || key.Substring(0, 1) == "0")
                         {
                             ris = false;
                             j = -1;
@@ -544,8 +544,8 @@ namespace Formula
         {
            
             // Added only when no item with the same canID and baseID is already in the list.
-            int indexReMove = this.search(pCansAss.canID, pCansAss.baseID);
-            if (indexReMove < 0)
+            int index = this.search(pCansAss.canID, pCansAss.baseID);
+            if (index < 0)
             {
                 this.Add(pCansAss);
             }

@@ -746,7 +746,7 @@ namespace Formula
 		
 		/// <summary>
 		/// Call this after a successful load, save or delete. It clears the new, editing and dirty
-		/// flags, but the snapshot fields are left as they were.
+		/// flags, and the stored values become the snapshot.
 		/// </summary>
 		public void EndEditIntern() {
 			this._new = false;

@@ -119,7 +119,7 @@ namespace Formula
         {
             string stSql;
 
-            stSql = stSql = "SELECT DISTINCTROW Components.* FROM Components ORDER BY [ID];";
+            stSql = "SELECT DISTINCTROW Components.* FROM Components ORDER BY [ID];";
 
             loadComponents(stSql);
         }
@@ -143,7 +143,7 @@ namespace Formula
             // opened.
             globalVariables.GdataAccess.setDbPath( this.path );
 
-            Component oFormula;
+            Component oComponent;
             WithNullDataReader oleDataReader;
 
             oleDataReader = globalVariables.GdataAccess.restituisciDataReader(stSql);
@@ -153,7 +153,7 @@ namespace Formula
                 // Fields are read by column position, so the Components table must keep this
                 // column order. Column 4 becomes 1 and column 5 becomes 16777215 when they hold
                 // null.
-                oFormula = new Component(
+                oComponent = new Component(
                              oleDataReader.GetInt32(0),
                              oleDataReader[1].ToString(),
                              oleDataReader[2].ToString(),
@@ -181,7 +181,7 @@ namespace Formula
                 // lands on that same first row and the loop carries on from the second.
                 try
                 {
-                    oFormula.barcode = oleDataReader[20].ToString();
+                    oComponent.barcode = oleDataReader[20].ToString();
                 }
                 catch
                 {
@@ -189,15 +189,15 @@ namespace Formula
                     globalVariables.GdataAccess.eseguiNonQuery("ALTER TABLE [Components] ADD COLUMN [BarCode] NVARCHAR(255)");
                     oleDataReader = globalVariables.GdataAccess.restituisciDataReader(stSql);
                     oleDataReader.Read();
-                    oFormula.barcode = "";
+                    oComponent.barcode = "";
                 }
 
 
                 // The item is added first, then linked to this collection, then its edit state is
                 // closed so freshly loaded rows are not treated as changes.
-                this.Add(oFormula);
-                oFormula.setParent(this);
-                oFormula.EndEditIntern();
+                this.Add(oComponent);
+                oComponent.setParent(this);
+                oComponent.EndEditIntern();
             }
 
             oleDataReader.Close();
@@ -213,11 +213,11 @@ namespace Formula
         {
             for (int i = this.Count - 1; i >= 0; i--)
             {
-                Component oFormula = (Component)this.Items[i];
+                Component oComponent = (Component)this.Items[i];
                 // Only items with pending edits are rolled back.
-                if (oFormula.isDirty)
+                if (oComponent.isDirty)
                 {
-                    oFormula.CancelEdit();
+                    oComponent.CancelEdit();
                 }
             }
         }
@@ -499,13 +499,13 @@ namespace Formula
         {
             // The new component gets the next free ID and is flagged dirty and new, so a later
             // save treats it as an insert.
-            Component oFormula = new Component();
-            oFormula.ID = this.FirstFreeID();
-            oFormula.isDirty = true;
-            oFormula.setNew(true);
-            oFormula.setParent(this);
-            this.Add(oFormula);
-            return oFormula;
+            Component oComponent = new Component();
+            oComponent.ID = this.FirstFreeID();
+            oComponent.isDirty = true;
+            oComponent.setNew(true);
+            oComponent.setParent(this);
+            this.Add(oComponent);
+            return oComponent;
         }
 
         protected override void RemoveItem(int index)

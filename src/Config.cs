@@ -1042,14 +1042,14 @@ namespace Formula
         }
 
         /// <summary>
-        /// Despite the local name, returns true when the values differ, so setters only store and
+        /// Returns true when the values differ, so setters only store and
         /// notify on a real change; null to non-null counts as a change, null to null does not.
         /// </summary>
         private bool checkDirty(object oldValue, object newValue)
         {
             //Ritorna true se il nuovo valore non è uguale a quello attuale
 
-            bool isEqual = false;
+            bool isChanged = false;
 
             try
             {
@@ -1058,18 +1058,18 @@ namespace Formula
                 {
                     if (newValue != null)
                     {
-                        isEqual = true;
+                        isChanged = true;
                     }
                 }
                 else
                 {
                     // Values arrive boxed, so Equals compares by value; an int boxed against an
                     // int compares equal, but mixed numeric types would not.
-                    isEqual = oldValue.Equals(newValue);
-                    isEqual = !isEqual;
+                    isChanged = oldValue.Equals(newValue);
+                    isChanged = !isChanged;
                 }
 
-                return isEqual;
+                return isChanged;
             }
             catch (Exception ec)
             {

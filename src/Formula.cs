@@ -833,13 +833,13 @@ namespace Formula
 
         public List<SFormula> caricaFormula(bool pbyWeight)
         {
-            List<SFormula> myFormulaStruite = new List<SFormula>();
+            List<SFormula> myFormulaStruttura = new List<SFormula>();
             try
             {
                 globalVariables.GselectedDbStructure.components.loadComponents();
                 string strTemp = "";
                 int i = 0;
-                Component GelementoAnalizzato = null;
+                Component elementoAnalizzato = null;
                 // The recipe is stored as "id;qty;id;qty;" with a trailing separator, so Split
                 // yields an empty last item; stopping one short skips it. Even indexes hold a
                 // component ID, odd indexes hold that component's quantity.
@@ -849,46 +849,45 @@ namespace Formula
                     // An even index starts a new entry. The following odd index fills the quantity
                     // of the same entry and then advances i, so i always points at the entry being
                     // built.
-                    if (decimal.Remainder(x, 2) == 0)
+                    if (x % 2 == 0)
                     {
                         strTemp = strAppoggiaSplit[x];
                         // Each ID is looked up in the components of the selected database, which
                         // were loaded just above. The code, sw and ID copied into the entry come
                         // from that component.
-                        GelementoAnalizzato = globalVariables.GselectedDbStructure.components.ItemFromID(long.Parse(strTemp));
+                        elementoAnalizzato = globalVariables.GselectedDbStructure.components.ItemFromID(long.Parse(strTemp));
 
-                        myFormulaStruite.Add(new SFormula());
-                        myFormulaStruite[i].ID = GelementoAnalizzato.ID;
-                        myFormulaStruite[i].code = GelementoAnalizzato.code;
-                        myFormulaStruite[i].sw = GelementoAnalizzato.sw;
+                        myFormulaStruttura.Add(new SFormula());
+                        myFormulaStruttura[i].ID = elementoAnalizzato.ID;
+                        myFormulaStruttura[i].code = elementoAnalizzato.code;
+                        myFormulaStruttura[i].sw = elementoAnalizzato.sw;
                     }
                     else
                     {
-                        strTemp = strAppoggiaSplit[x].ToString();
+                        strTemp = strAppoggiaSplit[x];
                         // Stored quantities may use a comma as the decimal mark. It is turned into
                         // a dot and parsed with _nfi, so the result does not depend on the current
                         // culture.
-                        double test = double.Parse(strTemp.Replace(",", "."), _nfi);
                         // These four branches convert between the stored unit and the requested
                         // one, using the component's sw as grams per millilitre. For example, with
                         // sw 1.5, a stored 10 ml becomes 15 g, and a stored 15 g becomes 10 ml.
                         // Only qtaG is filled when pbyWeight is true, and only qtaMl when it is
                         // false.
                         if (pbyWeight && this.formulaByWeight)
-                            myFormulaStruite[i].qtaG = double.Parse(strTemp.Replace(",", "."), _nfi);
+                            myFormulaStruttura[i].qtaG = double.Parse(strTemp.Replace(",", "."), _nfi);
                         if (pbyWeight && !this.formulaByWeight)
-                            myFormulaStruite[i].qtaG = double.Parse(strTemp.Replace(",", "."), _nfi) * GelementoAnalizzato.sw;
+                            myFormulaStruttura[i].qtaG = double.Parse(strTemp.Replace(",", "."), _nfi) * elementoAnalizzato.sw;
                         if (!pbyWeight && this.formulaByWeight)
-                            myFormulaStruite[i].qtaMl = double.Parse(strTemp.Replace(",", "."), _nfi) / GelementoAnalizzato.sw;
+                            myFormulaStruttura[i].qtaMl = double.Parse(strTemp.Replace(",", "."), _nfi) / elementoAnalizzato.sw;
                         if (!pbyWeight && !this.formulaByWeight)
-                            myFormulaStruite[i].qtaMl = double.Parse(strTemp.Replace(",", "."), _nfi);
+                            myFormulaStruttura[i].qtaMl = double.Parse(strTemp.Replace(",", "."), _nfi);
                         i++;
                     }
                     strTemp = "";
                 }
             }
             catch (Exception err) { throw err; }
-            return myFormulaStruite;
+            return myFormulaStruttura;
         }
         /// <summary>
         /// This overload clears extCode, because it passes an empty string.
@@ -1185,7 +1184,7 @@ namespace Formula
         }
 
         /// <summary>
-        /// Marks the object as stored, not editing and clean. The snapshot is left as it was.
+        /// Marks the object as stored, not editing and clean. The stored values become the snapshot.
         /// </summary>
         public void EndEditIntern()
         {
@@ -1231,7 +1230,7 @@ namespace Formula
         private Base GetBase(BasesCollection pBases, out int oPos)
         {
             oPos = 0;
-            Base pBase = new Base();
+            Base found = new Base();
             try
             {
                 for (int i = 0; i < pBases.Count; i++)
@@ -1239,10 +1238,10 @@ namespace Formula
                     if (this._baseId == pBases[i].ID)
                     {
                         oPos = i;
-                        pBase = pBases[i];
+                        found = pBases[i];
                     }
                 }
-                return pBase;
+                return found;
             }
             catch (Exception errore) { throw errore; }
         }

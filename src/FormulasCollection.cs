@@ -143,7 +143,7 @@ namespace Formula
         {
             string stSql;
 
-            stSql = stSql = "SELECT DISTINCTROW Formulas.* FROM Formulas;";
+            stSql = "SELECT DISTINCTROW Formulas.* FROM Formulas;";
 
             loadFormulas(stSql);
         }

@@ -337,18 +337,18 @@ namespace Formula
                     long ID = (long)oleDataReader.GetInt32(0);
                     string Code = oleDataReader[1].ToString();
                     string Description = oleDataReader[2].ToString();
-                    string MainFile = oleDataReader[3].ToString();
-                    string TotalUM = oleDataReader[5].ToString();
+                    string ExtCode = oleDataReader[3].ToString();
+                    string Note1 = oleDataReader[5].ToString();
 
-                    string Filter = oleDataReader[6].ToString();
-                    string Notes = oleDataReader[7].ToString();
+                    string Note2 = oleDataReader[6].ToString();
+                    string Note3 = oleDataReader[7].ToString();
 
-                    long nCopyID = 0;
-                    // An empty copy ID column means 0. Any other value must parse as a long, or
+                    long Flags = 0;
+                    // An empty Flags column means 0. Any other value must parse as a long, or
                     // the load throws.
                     if (oleDataReader[10].ToString() != "")
                     {
-                        nCopyID = long.Parse(oleDataReader[10].ToString());
+                        Flags = long.Parse(oleDataReader[10].ToString());
                     }
 
                     string barcode = "";
@@ -375,12 +375,12 @@ namespace Formula
                     if ((System.IO.File.Exists(path + "\\SF" + ID.ToString() + "\\Key.mdb")))
                     {
                         item = new IntermediateLevel(ID, Code, Description,
-                                            MainFile, TotalUM, Filter, Notes, nCopyID, barcode);
+                                            ExtCode, Note1, Note2, Note3, Flags, barcode);
                     }
                     else if ((System.IO.File.Exists(path + "\\SF" + ID.ToString() + "\\Formulas.mdb")))
                     {
                         item = new LastLevel(ID, Code, Description,
-                                            MainFile, TotalUM, Filter, Notes, nCopyID, barcode);
+                                            ExtCode, Note1, Note2, Note3, Flags, barcode);
                     }
                     if (item != null)
                     {

@@ -67,7 +67,7 @@ namespace Formula
             Cursor.Current = Cursors.Default;
         }
 
-        private void frmFormulaColor_Load(object sender, System.EventArgs e)
+        private void frmCansAss_Load(object sender, System.EventArgs e)
         {
             try
             {
@@ -434,14 +434,14 @@ namespace Formula
                         // Check box names have the form "ChkSF1" or "ChkCA1", so character 5 is
                         // the level digit. For example, "ChkSF2" gives "2". This works only for
                         // single-digit levels.
-                        CheckBox l_chkSF = GetGroupByCheckBox(l_chk.Name.Substring(5, 1), "CA");
-                        l_chkSF.Checked = true;
+                        CheckBox l_chkCans = GetGroupByCheckBox(l_chk.Name.Substring(5, 1), "CA");
+                        l_chkCans.Checked = true;
                     }
                 }
                 else
                 {
-                    CheckBox l_chkSF = GetGroupByCheckBox(l_chk.Name.Substring(5, 1), "CA");
-                    l_chkSF.Checked = false;
+                    CheckBox l_chkCans = GetGroupByCheckBox(l_chk.Name.Substring(5, 1), "CA");
+                    l_chkCans.Checked = false;
                 }
                 // Process can run only when at least one "Show … Association" box is checked.
                 btnProcess.Enabled = false;
@@ -1319,7 +1319,7 @@ namespace Formula
             this.Name = "frmCansAss";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Cans Association";
-            this.Load += new System.EventHandler(this.frmFormulaColor_Load);
+            this.Load += new System.EventHandler(this.frmCansAss_Load);
             this.pnlTop.ResumeLayout(false);
             this.pnlDown.ResumeLayout(false);
             this.grbCan.ResumeLayout(false);
