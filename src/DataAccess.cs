@@ -181,7 +181,7 @@ namespace Formula
             }
             finally
             {
-                if (!bIsStaticOpened &&  !bIsStaticOpened)
+                if (!bIsStaticOpened)
                     myConnection.Close();
             }
             
@@ -249,7 +249,7 @@ namespace Formula
                 }
                 finally
                 {
-                    if (!bIsStaticOpened && !bIsStaticOpened)
+                    if (!bIsStaticOpened)
                         myConnection.Close();
                 }
             }
@@ -352,7 +352,7 @@ namespace Formula
                 }
                 finally
                 {
-                    if (!bIsStaticOpened && !bIsStaticOpened)
+                    if (!bIsStaticOpened)
                         myConnection.Close();
                 }
             }
@@ -426,7 +426,7 @@ namespace Formula
             }
             finally
             {
-                if(!bIsStaticOpened &&  !bIsStaticOpened)
+                if (!bIsStaticOpened)
                 myConnection.Close();
             }
             return myDataTable;
@@ -455,7 +455,7 @@ namespace Formula
             }
             finally
             {
-                if (!bIsStaticOpened && !bIsStaticOpened)
+                if (!bIsStaticOpened)
                     myConnection.Close();
             }
         }
@@ -476,7 +476,7 @@ namespace Formula
             }
             finally
             {
-                if (!bIsStaticOpened && !bIsStaticOpened)
+                if (!bIsStaticOpened)
                     myConnection.Close();
             }
         }

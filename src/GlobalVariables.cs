@@ -74,7 +74,7 @@ namespace Formula
         public bool annulla;
         public int step;
     }
-    public class Nit_Tint : object
+    public class Nit_Tint
     {
         public int TypeBase;
         public int ProductIndex;

@@ -37,15 +37,9 @@ namespace Formula
 
 
 
-       /// <summary>
-       /// The local NumberFormatInfo built here is never assigned to _nfi; ImpostaPrimaUnit sets
-       /// _nfi itself before parsing.
-       /// </summary>
        static Utilities()
        {
            myDataForAdvSearch = null;
-           System.Globalization.NumberFormatInfo numberFormat = new System.Globalization.NumberFormatInfo();
-           numberFormat.NumberDecimalSeparator = ".";
        }
        /// <summary>
        /// Stores the maximum colorant count in the Settings sheet, in the COLONNA2 cell of the row
@@ -163,11 +157,11 @@ namespace Formula
        /// then stops with later indexes left untouched.
        /// </summary>
        public static bool DeleteEmptyLevels(LevelsCollection pLevels) {
-           bool hasDeleted = false;
+           bool isOk = false;
            try {
-               hasDeleted = true;
+               isOk = true;
                if (pLevels != null) {
-                   for (int i = pLevels.Count - 1; i >= 0 && hasDeleted != false; i--) {
+                   for (int i = pLevels.Count - 1; i >= 0 && isOk != false; i--) {
                        //se l'elemento corrente nella collection è un lastlevel
                        if (pLevels[i] is LastLevel) {
                            LastLevel myCurrentLast = (LastLevel)pLevels[i];
@@ -179,14 +173,14 @@ namespace Formula
                        else if (pLevels[i] is IntermediateLevel) {
                            IntermediateLevel myCurrentIntermediate = (IntermediateLevel)pLevels[i];
                            // An intermediate with a null child list is removed. One with an empty
-                           // list is removed only while no earlier failure set hasDeleted to
+                           // list is removed only while no earlier failure set isOk to
                            // false.
                            if (myCurrentIntermediate.nextLevels != null) {
                                if (myCurrentIntermediate.nextLevels.Count > 0) {
-                                   hasDeleted = DeleteEmptyLevels(myCurrentIntermediate.nextLevels);
+                                   isOk = DeleteEmptyLevels(myCurrentIntermediate.nextLevels);
                                }
                                if (myCurrentIntermediate.nextLevels.Count == 0) {
-                                   if (hasDeleted) {
+                                   if (isOk) {
                                        pLevels.RemoveAt(i);
                                    }
                                }
@@ -196,15 +190,15 @@ namespace Formula
                            }
                        }
                        else {
-                           hasDeleted = false;
+                           isOk = false;
                        }
                    }
                }
            }
            catch {
-               hasDeleted = false;
+               isOk = false;
            }
-           return hasDeleted;
+           return isOk;
        }
        public static void copyDirectory(string srcPath, string destPath, bool recursive) {
            copyDirectory(new DirectoryInfo(srcPath), new DirectoryInfo(destPath), recursive);
@@ -243,18 +237,18 @@ namespace Formula
        public static void CompactAccessDB(string connectionString, string mdwfilename) {
            object[] connectionProperties;
            Type providertype;
-           object jruengine;
+           object jroEngine;
 
            providertype = Type.GetTypeFromProgID("JRO.JetEngine");
-           jruengine = Activator.CreateInstance(providertype);
+           jroEngine = Activator.CreateInstance(providertype);
            connectionProperties = new object[]{connectionString
 						,"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\\tempdb.mdb;Jet OLEDB:Engine Type=5"
 					};
-           jruengine.GetType().InvokeMember("CompactDatabase",System.Reflection.BindingFlags.InvokeMethod, null, jruengine, connectionProperties);
+           jroEngine.GetType().InvokeMember("CompactDatabase",System.Reflection.BindingFlags.InvokeMethod, null, jroEngine, connectionProperties);
            File.Delete(mdwfilename);
            File.Move("C:\\tempdb.mdb",mdwfilename);
-           Marshal.ReleaseComObject(jruengine);
-           jruengine = null;
+           Marshal.ReleaseComObject(jroEngine);
+           jroEngine = null;
            MessageBox.Show("OK");
        }
        /// <summary>
@@ -336,7 +330,6 @@ namespace Formula
        public static string GetShortPath(string stFullPath) {
            try {
                //Dichiarazioni
-               string funcRetVal;
                int nRet, cchBuffer;
                StringBuilder retStructure;
                // 4096 characters is the buffer size given to the API. A return value of 0 means
@@ -347,8 +340,7 @@ namespace Formula
                nRet = GetShortPathName(stFullPath, retStructure, cchBuffer);
                //Se va a buon fine...
                if (nRet > 0) {
-                   funcRetVal = retStructure.ToString();
-                   return funcRetVal;
+                   return retStructure.ToString();
                }
                //Altrimenti
                return "";
@@ -394,8 +386,7 @@ namespace Formula
        }
        public static Icon setIcon(string pApplicationPath) {
            try {
-               Icon ret = new Icon(pApplicationPath + "\\HERO.ico");
-               return ret;
+               return new Icon(pApplicationPath + "\\HERO.ico");
            }
            catch (Exception ex) {
                throw ex;
@@ -411,12 +402,10 @@ namespace Formula
                //variabile Color, che potrà essere utilizzato in input
                //ad una funzione corrispondente per la decodifica
                //Color GetColorFromLong(long)
-               long retlong = 0;
                // Int32.Parse with AllowHexSpecifier turns "10000" into 65536 and "100" into 256.
-               retlong = pColor.B * Int32.Parse("10000", System.Globalization.NumberStyles.AllowHexSpecifier) +
+               return pColor.B * Int32.Parse("10000", System.Globalization.NumberStyles.AllowHexSpecifier) +
                                        pColor.G * Int32.Parse("100", System.Globalization.NumberStyles.AllowHexSpecifier) +
                                        pColor.R;
-               return retlong;
 
            }
            catch (Exception ex) {
@@ -431,12 +420,10 @@ namespace Formula
            try {
                //Restituisce una variabile Color leggendo i dati all'interno
                //della variabile Long di input
-               Color ret = System.Drawing.Color.FromArgb((int)(pLong & 255L)
+               return System.Drawing.Color.FromArgb((int)(pLong & 255L)
                                                          , (int)((pLong & 65280) / 256L)
                                                          , (int)((pLong & 16711680) / 65536L)
                                                          );
-
-               return ret;
            }
            catch (Exception ex) {
                throw ex;
@@ -528,15 +515,15 @@ namespace Formula
        /// </summary>
        public static string GetDiagnosticResult(Diagnostica pDiagnostic, Component pComp, Base pBase, Can pCan, ref string pResult, ref long pLap) {
            try {
-               string propFormat = "";
+               string indent = "";
                for (int j = 0; j < globalVariables.GselectedDbStructure.config.nSF - pLap; j++) {
-                   propFormat = propFormat + "--";
+                   indent = indent + "--";
                }
                pLap = pLap - 1;
                //IN QUESTO CASO RESTITUISCO SOLO I LVL INTERMEDIATE
                if (pDiagnostic.BaseName.Count == 0) {
                    if (pComp != null) {
-                       pResult = pResult + propFormat + "Level: " + pDiagnostic.nomeSF + "\r\n";
+                       pResult = pResult + indent + "Level: " + pDiagnostic.nomeSF + "\r\n";
                    }
                    if (pBase != null) {
                        pResult = pResult + "Level: " + pDiagnostic.nomeSF + "\r\n";
@@ -547,9 +534,9 @@ namespace Formula
                } else {
                    //STAMPO I RISULATTI PER I COMPONENTI
                    if (pComp != null) {
-                       pResult = pResult + propFormat + "Level: " + pDiagnostic.nomeSF + "\r\n";
+                       pResult = pResult + indent + "Level: " + pDiagnostic.nomeSF + "\r\n";
                        for (int j = 0; j < pDiagnostic.BaseName.Count; j++) {
-                           pResult = pResult + propFormat + "-----Base: " + (j + 1).ToString() + " " + pDiagnostic.BaseName[j].BaseName + " - Total: " + pDiagnostic.BaseName[j].BaseCount + "\r\n";
+                           pResult = pResult + indent + "-----Base: " + (j + 1).ToString() + " " + pDiagnostic.BaseName[j].BaseName + " - Total: " + pDiagnostic.BaseName[j].BaseCount + "\r\n";
                        }
                        pLap = globalVariables.GselectedDbStructure.config.nSF - 1;
                    }
@@ -620,7 +607,7 @@ namespace Formula
                pLev.formulas.loadFormulas();
                for (int i = 0; i < pLev.formulas.Count; i++) {
                    //SE STO STAMPANDO DIAGNOSTICA PER IL COMPONENTE...
-                   bool notExist = false;
+                   bool exists = false;
                    if (pComp != null) {
                        if (Utilities.ExistComp(pLev.formulas[i].formula, pComp.ID.ToString())) {
                            //CONTO LE BASI PRESENTI OGNI VOLTA, PER EVENTUALMENTE AGGIUNFERLE ALL'ARRAY
@@ -630,11 +617,11 @@ namespace Formula
                            for (int j = 0; j < pDiagnostic.BaseName.Count; j++) {
                                if (pDiagnostic.BaseName[j].BaseName == baseCode) {
                                    pDiagnostic.BaseName[j].BaseCount = pDiagnostic.BaseName[j].BaseCount + 1;
-                                   notExist = true;
+                                   exists = true;
                                }
                            }
                            //SE IL CODICE NON E' PRESENTE, LO AGGIUNGO
-                           if (notExist == false) {
+                           if (!exists) {
                                BaseName_Count myBaseName = new BaseName_Count();
                                myBaseName.BaseName = baseCode;
                                // A new entry starts from the default BaseCount plus 1.
@@ -649,11 +636,11 @@ namespace Formula
                            for (int j = 0; j < pDiagnostic.BaseName.Count; j++) {
                                if (pDiagnostic.BaseName[j].BaseName == baseCode) {
                                    pDiagnostic.BaseName[j].BaseCount = pDiagnostic.BaseName[j].BaseCount + 1;
-                                   notExist = true;
+                                   exists = true;
                                }
                            }
                            //SE IL CODICE NON E' PRESENTE, LO AGGIUNGO
-                           if (notExist == false) {
+                           if (!exists) {
                                BaseName_Count myBaseName = new BaseName_Count();
                                myBaseName.BaseName = baseCode;
                                myBaseName.BaseCount = myBaseName.BaseCount + 1;
@@ -738,10 +725,10 @@ namespace Formula
                allfolders = Directory.GetDirectories(globalVariables.GstDataPath + "\\LAB\\Merging\\");
                int myNewLas = 0; //nome sarà posizionato in maniera pregressiva
                if (!isRefresh) {
-                   string[] myBBdAFResult = Directory.GetDirectories(globalVariables.GstDataPath + "\\LAB\\Merging\\");
+                   string[] mergeFolders = Directory.GetDirectories(globalVariables.GstDataPath + "\\LAB\\Merging\\");
                    // A new merge takes the number of existing merge folders + 1. For example, with
                    // 3 folders the new one is "<MergeName> 4.0.0".
-                   myNewLas = myBBdAFResult.Length + 1;
+                   myNewLas = mergeFolders.Length + 1;
 
                    //attenzione! se si cambia questo pezzo, ricordarsi di cambiare tutte le parti successive
                    //-> La struttura della cartella di merging e le scritture sul file xml, lo salva in questo modo
@@ -786,9 +773,9 @@ namespace Formula
                retDb.config.key3 = key3;
                retDb.config.date = (long)DateTime.Today.ToOADate();
 
-               int myCurrentAggCAN = 0;
+               int idOffset = 0;
                long countBase = 0;
-               long countComp = 0;
+               long oldCompID = 0;
                List<RefreshID> OldNewIDcansColl = new List<RefreshID>();
                List<RefreshID> OldNewIDCompColl = new List<RefreshID>();
                for (int i = 0; i < myDBcollection.Count; i++) {
@@ -817,7 +804,7 @@ namespace Formula
                        myDBcollection[i].bases[j].sf2 = asf1;
                        myDBcollection[i].bases[j].sf3 = asf2;
                        myDBcollection[i].bases[j].sf4 = asf3;
-                       myDBcollection[i].bases[j].ID = (long)(myCurrentAggCAN + myDBcollection[i].bases[j].ID);
+                       myDBcollection[i].bases[j].ID = idOffset + myDBcollection[i].bases[j].ID;
                        retDb.bases.Add(myDBcollection[i].bases[j]);
                    }
                    // Cans are unique by code across the merge. A new code gets offset + position +
@@ -827,8 +814,8 @@ namespace Formula
                        Can myCurrentCan = retDb.cans.ItemFromCode(myDBcollection[i].cans[j].code);
                        if (myCurrentCan == null) {
                            RefreshID myID = new RefreshID();
-                           myID.OldID = (long)(myDBcollection[i].cans[j].ID);
-                           myDBcollection[i].cans[j].ID = (long)(myCurrentAggCAN + (j + 1));
+                           myID.OldID = myDBcollection[i].cans[j].ID;
+                           myDBcollection[i].cans[j].ID = idOffset + (j + 1);
                            retDb.cans.Add(myDBcollection[i].cans[j]);
                            myID.Code = myDBcollection[i].cans[j].code;
                            myID.NewID = myDBcollection[i].cans[j].ID;
@@ -840,7 +827,7 @@ namespace Formula
                            // ID to the shared merged ID.
                            for (int a = 0; a < OldNewIDcansColl.Count; a++) {
                                if (OldNewIDcansColl[a].Code == myDBcollection[i].cans[j].code) {
-                                   OldNewIDcansColl[a].OldID = (long)(myDBcollection[i].cans[j].ID);
+                                   OldNewIDcansColl[a].OldID = myDBcollection[i].cans[j].ID;
                                    break;
                                }
                            }
@@ -848,31 +835,28 @@ namespace Formula
                    }
                    //aggiungo Basi e Coloranti
                    for (int j = 0; j < myDBcollection[i].components.Count; j++) {
-                       countComp = myDBcollection[i].components[j].ID;
-                       long NewCountComp = (long)(myCurrentAggCAN + (j+1));
+                       oldCompID = myDBcollection[i].components[j].ID;
+                       long newCompID = idOffset + (j+1);
                        if (retDb.components.search(myDBcollection[i].components[j].code) == -1) {
-                            myDBcollection[i].components[j].ID = (long)(myCurrentAggCAN + (j + 1));
+                            myDBcollection[i].components[j].ID = idOffset + (j + 1);
                             retDb.components.Add(myDBcollection[i].components[j]);
                             RefreshID myRes = new RefreshID();
-                            myRes.NewID = NewCountComp;
-                            myRes.OldID = countComp;
+                            myRes.NewID = newCompID;
+                            myRes.OldID = oldCompID;
                             myRes.Code = myDBcollection[i].components[j].code;
-                            RefreshID myRes2 = new RefreshID();
-                            myRes2.NewID = countComp;
-                            myRes2.OldID = countComp;
                             int refresh = -1;
                             // If a pair already has the same old ID, it is pointed at the new ID
                             // instead of a second pair being added. Lookups take the first match
                             // only.
                             for (int a = 0; a < OldNewIDCompColl.Count; a++) {
-                                if (OldNewIDCompColl[a].OldID == countComp) {
-                                    OldNewIDCompColl[a].NewID = NewCountComp;
+                                if (OldNewIDCompColl[a].OldID == oldCompID) {
+                                    OldNewIDCompColl[a].NewID = newCompID;
                                     refresh = a;
                                     break;
                                 }
                             }
                             if (refresh >= 0) {
-                                OldNewIDCompColl[refresh].NewID = NewCountComp;
+                                OldNewIDCompColl[refresh].NewID = newCompID;
                             }
                             else {
                                 OldNewIDCompColl.Add(myRes);
@@ -880,9 +864,8 @@ namespace Formula
                        }
                        else {
                             Component myCurrentComp = retDb.components.ItemFromCode(myDBcollection[i].components[j].code);
-                            countComp = myCurrentComp.ID;
-                            myCurrentComp.ID = myCurrentComp.ID;
-                            NewCountComp = myCurrentComp.ID;
+                            oldCompID = myCurrentComp.ID;
+                            newCompID = myCurrentComp.ID;
                             for (int a = 0; a < OldNewIDCompColl.Count; a++) {
                                 if (OldNewIDCompColl[a].Code == myDBcollection[i].components[j].code) {
                                     OldNewIDCompColl[a].OldID = myDBcollection[i].components[j].ID;
@@ -894,8 +877,8 @@ namespace Formula
                    }
                    // One first-level node per source, named after mySystemColl[i]. mySystemColl
                    // must therefore have at least as many entries as myDBcollection.
-                   IntermediateLevel myIntLev = new IntermediateLevel(((DbStructure)retDb).firstLevels.FirstFreeID(), mySystemColl[i], mySystemColl[i]);
-                   ((DbStructure)retDb).firstLevels.Add(myIntLev);
+                   IntermediateLevel myIntLev = new IntermediateLevel(retDb.firstLevels.FirstFreeID(), mySystemColl[i], mySystemColl[i]);
+                   retDb.firstLevels.Add(myIntLev);
                    myDBcollection[i].firstLevels.load();
                    for (int j = 0; j < myDBcollection[i].firstLevels.Count; j++) {
                        // ManageForPlugin returns the child with this code and description, adding
@@ -907,7 +890,7 @@ namespace Formula
                            // Can associations are remapped to merged IDs: cans through the lookup
                            // table, bases by adding the offset. An association already on the
                            // level is not added twice, so the first price wins.
-                           CansAss ca = new CansAss(Utilities.GetNewIDFromOld(OldNewIDcansColl, myDBcollection[i].firstLevels[j].cansAss[k].canID), myDBcollection[i].firstLevels[j].cansAss[k].baseID + myCurrentAggCAN);
+                           CansAss ca = new CansAss(Utilities.GetNewIDFromOld(OldNewIDcansColl, myDBcollection[i].firstLevels[j].cansAss[k].canID), myDBcollection[i].firstLevels[j].cansAss[k].baseID + idOffset);
                            int foundIndex = myInt.cansAss.IndexOf(ca);
                            if (foundIndex < 0) {
                                ca.price = myDBcollection[i].firstLevels[j].cansAss[k].price;
@@ -919,7 +902,7 @@ namespace Formula
                            LastLevel myLast = (LastLevel)myInt.nextLevels.ManageForPlugin(((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].code, ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].description);
                            ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].cansAss.loadCansAss();
                            for (int k = 0; k < ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].cansAss.Count; k++) {
-                               CansAss ca = new CansAss(Utilities.GetNewIDFromOld(OldNewIDcansColl, ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].cansAss[k].canID), ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].cansAss[k].baseID + myCurrentAggCAN);
+                               CansAss ca = new CansAss(Utilities.GetNewIDFromOld(OldNewIDcansColl, ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].cansAss[k].canID), ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].cansAss[k].baseID + idOffset);
                                int foundIndex = myLast.cansAss.IndexOf(ca);
                                if (foundIndex < 0) {
                                    ca.price = ((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z].cansAss[k].price;
@@ -931,7 +914,7 @@ namespace Formula
                            // and its can ID remapped. An ID missing from the lookup table maps to
                            // 0.
                            for (int x = 0; x < ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas.Count; x++) {
-                               ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas[x].baseId = ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas[x].baseId + myCurrentAggCAN ;
+                               ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas[x].baseId = ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas[x].baseId + idOffset ;
                                ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas[x].canId =  Utilities.GetNewIDFromOld(OldNewIDcansColl, ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas[x].canId);
                                //SE LA FORMULA CONTIENE UTLIZZO UN CODICE E DUNQUE BISOGNA CAMBIARE L'ID FORMULA
                                string myFormula = ((LastLevel)((IntermediateLevel)myDBcollection[i].firstLevels[j]).nextLevels[z]).formulas[x].formula;
@@ -957,7 +940,7 @@ namespace Formula
                    }
                    // The offset grows by 1000 per source. A source with 1000 or more bases, cans
                    // or components overlaps the next source's range.
-                   myCurrentAggCAN = myCurrentAggCAN + 1000;
+                   idOffset = idOffset + 1000;
                }
                retDb.saveAll();
                // The merge result becomes the globally selected structure.
@@ -976,17 +959,17 @@ namespace Formula
        /// </summary>
        public static void WriteXml(List<Sistema_DB> pMyListSystem_DB, List<string> pPathColl, string pMergeName, bool pIsRefresh) {
            int COUNTER = 0;
-           bool flagEXIT = false;
+           bool hasChecked = false;
            string[] allfolders = Directory.GetDirectories(globalVariables.GstDataPath + "\\LAB\\Merging\\");
            int myNewLas = allfolders.Length + 1;
-           int lastrev = 1;
-           int lastupd = 1;
+           int maxUpdate = 1;
+           int folderUpdate = 1;
            // Takes the largest single digit at Length-5 over all merge folders, starting from 1,
            // as the version of the newest merge folder, which names the section and its merge.
            for (int i = 0; i < allfolders.Length; i++) {
-               lastupd = int.Parse(allfolders[i].Substring(allfolders[i].Length - 5, 1));
-               if (lastupd > lastrev) {
-                   lastrev = lastupd;
+               folderUpdate = int.Parse(allfolders[i].Substring(allfolders[i].Length - 5, 1));
+               if (folderUpdate > maxUpdate) {
+                   maxUpdate = folderUpdate;
                }
            }
 
@@ -996,45 +979,45 @@ namespace Formula
            AMS.Profile.Xml myXml = new AMS.Profile.Xml(globalVariables.GstDataPath + "\\LAB\\AppData\\MergingDatabases.xml");
            if (!pIsRefresh) {
                /******************* APPENDI ************************/
-               myXml.SetValue(pMergeName + " " + lastrev + ".0.0", "Merging Name", pMergeName + " " + lastrev + ".0.0");
+               myXml.SetValue(pMergeName + " " + maxUpdate + ".0.0", "Merging Name", pMergeName + " " + maxUpdate + ".0.0");
                for (int i = 0; i < pMyListSystem_DB.Count; i++) {
                    for (int j = 0; j < pMyListSystem_DB[i].databases.Count; j++) {
                        if (pMyListSystem_DB[i].databases[j].isChecked) {
                            // COUNTER moves on only once per system that has at least one checked
                            // database. pPathColl must therefore hold one path per such system, in
                            // the same order.
-                           myXml.SetValue(pMergeName + " " + lastrev + ".0.0", "CountDB", pPathColl.Count);
-                           myXml.SetValue(pMergeName + " " + lastrev + ".0.0", "System Path" + (COUNTER + 1), pPathColl[COUNTER]);
-                           flagEXIT = true;
+                           myXml.SetValue(pMergeName + " " + maxUpdate + ".0.0", "CountDB", pPathColl.Count);
+                           myXml.SetValue(pMergeName + " " + maxUpdate + ".0.0", "System Path" + (COUNTER + 1), pPathColl[COUNTER]);
+                           hasChecked = true;
                        }
                    }
-                   if (flagEXIT == true) {
-                       myXml.SetValue(pMergeName + " " + lastrev + ".0.0", "System Name" + (COUNTER + 1), pMyListSystem_DB[i].sistema);
+                   if (hasChecked == true) {
+                       myXml.SetValue(pMergeName + " " + maxUpdate + ".0.0", "System Name" + (COUNTER + 1), pMyListSystem_DB[i].sistema);
                        COUNTER = COUNTER + 1;
-                       flagEXIT = false;
+                       hasChecked = false;
                    }
                }
            }
            else {
                /******************* REFRESH ************************/
                //Merging Name 1.4.2.CountDB
-               int num = int.Parse(pMergeName.Substring(pMergeName.Length - 3, 1)) + 1;
-               int pos = int.Parse(pMergeName.Substring(pMergeName.Length - 5, 1));
+               int newRevision = int.Parse(pMergeName.Substring(pMergeName.Length - 3, 1)) + 1;
+               int update = int.Parse(pMergeName.Substring(pMergeName.Length - 5, 1));
                pMergeName = pMergeName.Replace(pMergeName.Substring(pMergeName.Length - 5), "");
-               string newname =  pMergeName + pos + "." + num + ".0";
+               string newname =  pMergeName + update + "." + newRevision + ".0";
                myXml.SetValue(newname, "Merging Name", newname);
                for (int i = 0; i < pMyListSystem_DB.Count; i++) {
                       for (int j = 0; j < pMyListSystem_DB[i].databases.Count; j++) {
                        if (pMyListSystem_DB[i].databases[j].isChecked) {
                            myXml.SetValue(newname, "CountDB", pPathColl.Count);
                            myXml.SetValue(newname, "System Path" + (COUNTER + 1), pPathColl[COUNTER]);
-                           flagEXIT = true;
+                           hasChecked = true;
                        }
                    }
-                   if (flagEXIT == true) {
+                   if (hasChecked == true) {
                        myXml.SetValue(newname, "System Name" + (COUNTER + 1), pMyListSystem_DB[i].sistema);
                        COUNTER = COUNTER + 1;
-                       flagEXIT = false;
+                       hasChecked = false;
                    }
                }
            }
@@ -1068,19 +1051,19 @@ namespace Formula
        public static string RestituisciNuovaFormula(string sFormula, string OldComp, string NewComp) {
            try {
                //SE E' CONTENUTA ALLA POSIZIONE IMPARI, SOSTITUISCO CON IL NUOVO IDCOMP
-               string[] myArres = sFormula.Split(';');
+               string[] myArrayFormula = sFormula.Split(';');
                string myNewFormula = "";
-               for (int p = 0; p < myArres.Length - 1; p++) {
+               for (int p = 0; p < myArrayFormula.Length - 1; p++) {
                    if (p % 2 == 0) {
-                       if (myArres[p] == OldComp) {
+                       if (myArrayFormula[p] == OldComp) {
                            myNewFormula = myNewFormula + NewComp + ";";
                        }
                        else {
-                           myNewFormula = myNewFormula + myArres[p] + ";";
+                           myNewFormula = myNewFormula + myArrayFormula[p] + ";";
                        }
                    }
                    else {
-                       myNewFormula = myNewFormula + myArres[p] + ";";
+                       myNewFormula = myNewFormula + myArrayFormula[p] + ";";
                    }
                }
                return myNewFormula;
@@ -1096,10 +1079,10 @@ namespace Formula
        public static bool ExistComp(string sFormula, string pCompID) {
            bool retVal = false;
            try {
-               string[] myArres = sFormula.Split(';');
-               for (int p = 0; p < myArres.Length - 1; p++) {
+               string[] myArrayFormula = sFormula.Split(';');
+               for (int p = 0; p < myArrayFormula.Length - 1; p++) {
                    if (p % 2 == 0) {
-                       if (myArres[p] == pCompID) {
+                       if (myArrayFormula[p] == pCompID) {
                            retVal = true;
                        }
                    }
@@ -1172,7 +1155,7 @@ namespace Formula
        /// </summary>
        public static void systemWithVersion(int pN, string pDestPath, string pDBname) {
            List<DB_Path> myAggList = new List<DB_Path>();
-           int myFile1 = 0, myFile2 = 0, myFile3 = 0, myFile4 = 0;
+           int bestUpdate = 0, revision = 0, update = 0, bestRevision = 0;
            int count = 0;
            //ricalcolo il max
            int MAX = CalcolaMax();
@@ -1184,34 +1167,34 @@ namespace Formula
            }
            List<string> MyList = RestituisciMergingDB(globalVariables.GstDataPath + "\\LAB\\Systems");
            for (int i = 0; i < MyList.Count; i++) {
-               myFile1 = 0;
-               myFile2 = 0;
-               myFile3 = 0;
-               myFile4 = 0;
+               bestUpdate = 0;
+               revision = 0;
+               update = 0;
+               bestRevision = 0;
                count = 0;
                List<string> MyList2 = RestituisciMergingDB(globalVariables.GstDataPath + "\\LAB\\Systems\\" + MyList[i]);
-               // When a name does not parse, the catch keeps the previous value of myFile3 or
-               // myFile2.
+               // When a name does not parse, the catch keeps the previous value of update or
+               // revision.
                for (int j = MyList2.Count - 1; j >= 0; j--) {
                    try {
-                       myFile3 = int.Parse(MyList2[j].Substring(MyList2[j].Length - 5, 1));
+                       update = int.Parse(MyList2[j].Substring(MyList2[j].Length - 5, 1));
                    }
                    catch {
                    }
                    // A folder with the same update as the best so far restarts the revision
                    // comparison from 0.
-                   if (myFile3 == myFile1) {
-                       myFile4 = 0;
+                   if (update == bestUpdate) {
+                       bestRevision = 0;
                    }
-                   if (myFile3 >= myFile1) {
-                       myFile1 = myFile3;
+                   if (update >= bestUpdate) {
+                       bestUpdate = update;
                        try {
-                           myFile2 = int.Parse(MyList2[j].Substring(MyList2[j].Length - 3, 1));
+                           revision = int.Parse(MyList2[j].Substring(MyList2[j].Length - 3, 1));
                        }
                        catch {
                        }
-                       if (myFile2 >= myFile4) {
-                           myFile4 = myFile2;
+                       if (revision >= bestRevision) {
+                           bestRevision = revision;
                            DB_Path myDBPath = new DB_Path();
                            myDBPath.Name = MyList2[j];
                            myDBPath.Path = globalVariables.GstDataPath + "\\LAB\\Systems\\" + MyList[i] + "\\" + MyList2[j];
@@ -1312,18 +1295,18 @@ namespace Formula
            string fn = Application.StartupPath + "\\INNO\\Compiler\\ISCC.exe";
            // Short 8.3 paths are passed to ISCC. GetShortPath returns an empty string when the API
            // call fails.
-           string testfile = Utilities.GetShortPath(myIsstmp);
-           string testfolder = Utilities.GetShortPath(pDestPath);
+           string shortIssPath = Utilities.GetShortPath(myIsstmp);
+           string shortDestPath = Utilities.GetShortPath(pDestPath);
            // Double quotes are removed so that the name cannot close the quoted /F argument early.
            // A null name becomes an empty string.
            string safeDBname = (pDBname ?? "").Replace("\"", "");
            System.Diagnostics.Process myProcess = System.Diagnostics.Process.Start(
-                fn /* file name*/, "/O\"" + testfolder + "\" /F\"" + safeDBname + "\" \"" + testfile + "\"");
+                fn /* file name*/, "/O\"" + shortDestPath + "\" /F\"" + safeDBname + "\" \"" + shortIssPath + "\"");
            // Blocks the UI thread until ISCC finishes. Exit code 0 is success, 1 is bad parameters
            // and 2 is a failed compile; any other code is reported as a general failure.
            myProcess.WaitForExit();
-           string wwuu1 = myProcess.ExitCode.ToString();
-           switch (wwuu1) {
+           string exitCode = myProcess.ExitCode.ToString();
+           switch (exitCode) {
                case "0":
                    MessageBox.Show("File created succesful");
                    break;
@@ -1396,39 +1379,39 @@ namespace Formula
            // Excel sheets are addressed as "name$". ']' is removed so that the name cannot close
            // the bracket.
            string sql = "SELECT * FROM [" + (tableName ?? "").Replace("]", "") + "$]";
-           List<string> Filelds = new List<string>();
+           List<string> fields = new List<string>();
            DataAccess myData = new DataAccess();
            myData.setXLSPath(pFilePath);
-           WithNullDataReader myRader = myData.restituisciDataReader(sql);
-           for (int t = 0; t < myRader.VisibleFieldCount; t++) {
-               Filelds.Add(myRader.GetName(t).ToString());
+           WithNullDataReader reader = myData.restituisciDataReader(sql);
+           for (int t = 0; t < reader.VisibleFieldCount; t++) {
+               fields.Add(reader.GetName(t));
            }
-           myRader.Close();
-           return Filelds;
+           reader.Close();
+           return fields;
        }
        public static List<string> RestituisciNomiColonneXLSX(string pFilePath, string tableName) {
            string sql = "SELECT * FROM [" + (tableName ?? "").Replace("]", "") + "]";
-           List<string> Filelds = new List<string>();
+           List<string> fields = new List<string>();
            DataAccess myData = new DataAccess();
            myData.setXLSXPath(pFilePath);
-           WithNullDataReader myRader = myData.restituisciDataReader(sql);
-           for (int t = 0; t < myRader.VisibleFieldCount; t++) {
-               Filelds.Add(myRader.GetName(t).ToString());
+           WithNullDataReader reader = myData.restituisciDataReader(sql);
+           for (int t = 0; t < reader.VisibleFieldCount; t++) {
+               fields.Add(reader.GetName(t));
            }
-           myRader.Close();
-           return Filelds;
+           reader.Close();
+           return fields;
        }
        public static List<string> RestituisciNomiColonneAccess(string pFilePath, string tableName) {
            string sql = "SELECT * FROM [" + (tableName ?? "").Replace("]", "") + "]";
-           List<string> Filelds = new List<string>();
+           List<string> fields = new List<string>();
            DataAccess myData = new DataAccess();
            myData.setDbPath(pFilePath);
-           WithNullDataReader myRader = myData.restituisciDataReader(sql);
-           for (int t = 0; t < myRader.VisibleFieldCount; t++) {
-               Filelds.Add(myRader.GetName(t).ToString());
+           WithNullDataReader reader = myData.restituisciDataReader(sql);
+           for (int t = 0; t < reader.VisibleFieldCount; t++) {
+               fields.Add(reader.GetName(t));
            }
-           myRader.Close();
-           return Filelds;
+           reader.Close();
+           return fields;
        }
        /// <summary>
        /// Repeats until no double space is left, so any run of spaces collapses to one.
@@ -1458,7 +1441,7 @@ namespace Formula
                myDataForAdvSearch.setDbPath(globalVariables.GsystemPath + "\\..\\TMP\\" + globalVariables.GstSelectedSystem + "\\" + globalVariables.GselectedDbStructure.config.CompleteDescription() + "\\AdvSearch.mdb");
                myDataForAdvSearch.OpenStaticConnection();
                //CARICO IL MONDO E CREO LA TABELLA AdvSearch SE NON ESISTE
-               caricaDBstructureForADVsearch(ref myADVFormulaColl, ref cntKey, ref INDEX_ID);
+               caricaDBstructureForADVsearch(ref myADVFormulaColl, ref INDEX_ID, ref cntKey);
                // The connection is closed on success here and also in the catch, so it is never
                // left open after this method.
                myDataForAdvSearch.CloseStaticConnection();
@@ -1476,22 +1459,21 @@ namespace Formula
        public static void caricaDBstructureForADVsearch(ref FormulasCollection ADVFormulaColl, ref int INDEXid, ref int cntKey) {
 
            try {
-               bool hasAllOk = false;
+               bool tableExists = false;
                globalVariables.GselectedDbStructure.config.load();
 
-               DataAccess mydata = new DataAccess();
                // Reuses the static connection opened by CreaAdvSearchDB. It must already be open
                // before this method runs.
-               mydata = myDataForAdvSearch;
+               DataAccess mydata = myDataForAdvSearch;
                // The table list is read from the template AdvSearch.mdb, not from the working
                // copy.
                List<string> tableName = RestituisciNomiTabelleAccess(globalVariables._baseDirectory + "\\AdvSearch.mdb");
                for (int i = 0; i < tableName.Count; i++) {
                    if (tableName[i] == "AdvSearch") {
-                       hasAllOk = true;
+                       tableExists = true;
                    }
                }
-               if (!hasAllOk) {
+               if (!tableExists) {
                    if (globalVariables.GselectedDbStructure.config.nKeys == 1) {
                        mydata.eseguiNonQuery("CREATE TABLE [AdvSearch] (ID int, Key1 string) ");
                    }
@@ -1582,9 +1564,9 @@ namespace Formula
                string mySql = "";
                //CALCOLO IL NOME DELLA TABELLA DA SELEZIONARE        
                int myIndexTable = 0;
-               // The integer division pkeyIndex / 2500 runs before Math.Floor. So 1 to 2499 go to
+               // An integer division: 1 to 2499 go to
                // table ID1, 2500 to 4999 go to ID2, and 5000 goes to ID3.
-               myIndexTable = (int)(Math.Floor((double)(pkeyIndex / 2500)) + 1);
+               myIndexTable = pkeyIndex / 2500 + 1;
                //SE IL NOME DELLA TABELLA NON E' PRESENTE ALL'INTERNO DELLA LISTA,
                //LA AGGIUNGO E LA CREO   CREO LA TABELLA, SE NON ESISTE         
                if (myIndexTable > pINDEX_IDmax) {

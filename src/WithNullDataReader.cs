@@ -328,8 +328,7 @@ namespace Formula
         /// </summary>
         public override string GetString(int ordinal)
         {
-            string text = this.myOleDB.GetString(ordinal);
-            return text.Trim();
+            return this.myOleDB.GetString(ordinal).Trim();
         }
         public TimeSpan GetTimeSpan(int ordinal)
         {
