@@ -69,21 +69,21 @@ namespace Formula
                 // The path is built bottom-up: each IntermediateLevel ancestor adds "SF<ID>\\" in
                 // front, and the DbStructure at the top adds its own root path.
                 string path = "SF" + ID.ToString();
-                object objeto;
+                object owner;
 
                 try
                 {
                     // With no parent, or a broken chain, the NullReferenceException is caught and
                     // whatever relative part was built so far is returned.
-                    objeto = _parent.parent;
-                    while (objeto is IntermediateLevel)             //se e'figlio
+                    owner = _parent.parent;
+                    while (owner is IntermediateLevel)             //se e'figlio
                     {
-                         path = "SF" + ((IntermediateLevel)objeto).ID + "\\" + path;
-                         objeto = ((IntermediateLevel)objeto).parent.parent;
+                         path = "SF" + ((IntermediateLevel)owner).ID + "\\" + path;
+                         owner = ((IntermediateLevel)owner).parent.parent;
                     }
-                    if (objeto is DbStructure)
+                    if (owner is DbStructure)
                     {
-                        path = ((DbStructure)objeto).path + "\\" + path;
+                        path = ((DbStructure)owner).path + "\\" + path;
                     }
                     return path;
                 }
@@ -196,8 +196,8 @@ namespace Formula
             cansAss.loadCansAss();
             for (int i = cansAss.Count - 1; i >= 0; i--)
                 cansAss.RemoveAt(i);
-            foreach (CansAss temp1 in copies)
-                cansAss.Add(temp1);
+            foreach (CansAss copy in copies)
+                cansAss.Add(copy);
             // Marking them new makes saveAll insert them into this level's database rather than
             // update rows that belong to the source.
             cansAss.setNew(true);
@@ -362,7 +362,7 @@ namespace Formula
             {
                 if (this is LastLevel)
                 {
-                    RemoveComponent((long)Comp_ID, pDelete);
+                    RemoveComponent(Comp_ID, pDelete);
                 }
                 else
                 {
@@ -375,11 +375,11 @@ namespace Formula
                     {
                         if (l.nextLevels[i] is LastLevel)
                         {
-                            l.nextLevels[i].RemoveComponent((long)Comp_ID, pDelete);
+                            l.nextLevels[i].RemoveComponent(Comp_ID, pDelete);
                         }
                         else
                         {
-                            l.nextLevels[i].DeleteColorant((long)Comp_ID, pDelete);
+                            l.nextLevels[i].DeleteColorant(Comp_ID, pDelete);
                         }
                     }
                 }
@@ -424,21 +424,21 @@ namespace Formula
                     // at Length - 1.
                     comp = formula.Split(';');
                     string new_formula = "";
-                    int error = 0;
+                    int skipQuantity = 0;
                     for (int j = 0; j < comp.Length - 1;j++ )
                     {
-                        // When the id matches, error is raised so the next element (its quantity)
+                        // When the id matches, skipQuantity is raised so the next element (its quantity)
                         // is dropped too; any other element is copied through unchanged.
                         if (j % 2 == 0 && comp[j] == pComp_ID.ToString())
-                            error++;
-                        else if (error > 0)
+                            skipQuantity++;
+                        else if (skipQuantity > 0)
                         {
-                            error = 0;
+                            skipQuantity = 0;
                         }
                         else
                         {
                             new_formula = new_formula + comp[j] + ";";
-                            error = 0;
+                            skipQuantity = 0;
                         }
                     }
                     // The rebuilt string keeps the "id;qty;" layout with a trailing ";", so later
@@ -456,10 +456,8 @@ namespace Formula
         /// <returns>true se il componente e nella formula</returns>
         private bool ExistComp(string pFormula, long pComp_ID)
         {
-            LastLevel ll = (LastLevel)this;
             string[] comp;
-            string formula = pFormula;
-            comp = formula.Split(';');
+            comp = pFormula.Split(';');
             for (int i = 0; i < comp.Length; i++)
             {
 
@@ -820,7 +818,7 @@ namespace Formula
         {
             try
             {
-                string pFormula;
+                string formula;
                 LastLevel ll = (LastLevel)this;
                 ll.formulas.loadFormulas();
                 for (int i = 0; i < ll.formulas.Count; i++)
@@ -831,14 +829,14 @@ namespace Formula
                     {
                         if (ll.formulas[i].baseId == pBase_ID)
                         {
-                            pFormula = ll.formulas[i].formula;
-                            ll.formulas[i].formula = this.GetNewFormula(pFormula, pFactor, IDoldComp, pComponents);
+                            formula = ll.formulas[i].formula;
+                            ll.formulas[i].formula = this.GetNewFormula(formula, pFactor, IDoldComp, pComponents);
                         }
                     }
                     else
                     {
-                        pFormula = ll.formulas[i].formula;
-                        ll.formulas[i].formula = this.GetNewFormula(pFormula, pFactor, IDoldComp, pComponents);
+                        formula = ll.formulas[i].formula;
+                        ll.formulas[i].formula = this.GetNewFormula(formula, pFactor, IDoldComp, pComponents);
                     }
                 }
                 ll.formulas.saveAll();
@@ -852,7 +850,7 @@ namespace Formula
         private string GetNewFormula(string sFormula, double pFactor, long IDoldComp, List<Component_Qta> pComponents)
         {
             string[] components;
-            string temp = "";
+            string newFormula = "";
             double QuantitaDaTogliere;
 
             try
@@ -880,21 +878,20 @@ namespace Formula
                                 // 100 = 12. The shares only add back to the removed amount when
                                 // the replacement percentages sum to 100, which validaComponenti
                                 // checks.
-                                temp = temp + pComponents[i].comp_ID + ";" + (pComponents[i].comp_Qta * QuantitaDaTogliere / 100) + ";";
+                                newFormula = newFormula + pComponents[i].comp_ID + ";" + (pComponents[i].comp_Qta * QuantitaDaTogliere / 100) + ";";
                             }
                         }
                         else
                         {
                             // Components other than IDoldComp are copied as they are, quantity
                             // text included.
-                            temp = temp + components[j] + ";" + components[j + 1] + ";";
+                            newFormula = newFormula + components[j] + ";" + components[j + 1] + ";";
                         }
                     }
                 }
                 // Replacements may repeat ids already in the formula, so duplicates are merged
                 // here.
-                temp = correggiFormula(temp);
-                return temp;
+                return correggiFormula(newFormula);
             }
             catch (Exception e)
             {
@@ -1002,7 +999,7 @@ namespace Formula
             {
                 if (this is LastLevel)
                 {
-                    this.AddComp_Last(pFactor, (long)pComp_ID,pBase_ID);
+                    this.AddComp_Last(pFactor, pComp_ID,pBase_ID);
                 }
                 else
                 {
@@ -1015,11 +1012,11 @@ namespace Formula
                     {
                         if (l.nextLevels[i] is LastLevel)
                         {
-                            l.nextLevels[i].AddComp_Last(pFactor, (long)pComp_ID, pBase_ID);
+                            l.nextLevels[i].AddComp_Last(pFactor, pComp_ID, pBase_ID);
                         }
                         else
                         {
-                            l.nextLevels[i].AddComponent(pFactor, (long)pComp_ID, pBase_ID);
+                            l.nextLevels[i].AddComponent(pFactor, pComp_ID, pBase_ID);
                         }
                     }
                 }
@@ -1060,7 +1057,7 @@ namespace Formula
         }
         public void AddComponent(double pFactor, long pComp_ID)
         {
-            this.AddComponent(pFactor, (long)pComp_ID,-1);
+            this.AddComponent(pFactor, pComp_ID,-1);
         }
 
         public virtual void save()
@@ -1269,8 +1266,7 @@ namespace Formula
             if (File.Exists(this.path + "\\" + "Key.mdb"))
                 File.Delete(this.path + "\\" + "Key.mdb");
 
-            string applicationPath = globalVariables._baseDirectory;
-            string baseFile = applicationPath + "\\SFi";
+            string baseFile = globalVariables._baseDirectory + "\\SFi";
             // Without overwrite, other files already in the folder are kept.
             Utilities.copyDirectory(baseFile, path, false);
 
@@ -1369,8 +1365,7 @@ namespace Formula
             if (File.Exists(this.path + "\\" + "Formulas.mdb"))
                 File.Delete(this.path + "\\" + "Formulas.mdb");
 
-            string applicationPath = globalVariables._baseDirectory;
-            string baseFile = applicationPath + "\\SFi\\SFi";
+            string baseFile = globalVariables._baseDirectory + "\\SFi\\SFi";
             Utilities.copyDirectory(baseFile, path, false);
 
             base.save();

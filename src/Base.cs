@@ -293,9 +293,8 @@ namespace Formula
             {
                 try
                 {
-                    // The values are boxed so that checkDirty can compare them with Equals.
                     // Assigning the same value changes nothing and raises no event.
-                    if (checkDirty((object)_ID, (object)value))
+                    if (checkDirty(_ID, value))
                     {
                         _ID = value;
                         checkPropertyChanged("ID");

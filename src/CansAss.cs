@@ -159,8 +159,7 @@ namespace Formula
             get
             {
                 // For example, a dirty link with can 12 and base 3 shows as "(*) 12 - 3".
-                String mystatus = (_isDirty ? "(*) " : String.Empty) + _canID + " - " + _baseID;
-                return mystatus;
+                return (_isDirty ? "(*) " : String.Empty) + _canID + " - " + _baseID;
             }
         }
 
@@ -1159,7 +1158,7 @@ namespace Formula
         {
             try
             {
-                return ((Base)this.GetBase()).description;
+                return this.GetBase().description;
             }
             catch (Exception Exc)
             {
@@ -1169,7 +1168,7 @@ namespace Formula
 
         public String GetBaseDescription(BasesCollection pBases)
         {
-            return ((Base)this.GetBase(pBases)).description;
+            return this.GetBase(pBases).description;
         }
 
         public bool SetBaseDescription(String pBaseDesc)
@@ -1335,7 +1334,7 @@ namespace Formula
         {
             try
             {
-                return ((Can)this.GetCan()).description;
+                return this.GetCan().description;
             }
             catch (Exception Exc)
             {
@@ -1345,7 +1344,7 @@ namespace Formula
 
         public String GetCanDescription(CansCollection pCans)
         {
-            return ((Can)this.GetCan(pCans)).description;
+            return this.GetCan(pCans).description;
         }
 
         public bool SetCanDescription(String pCanDesc)
@@ -1500,13 +1499,11 @@ namespace Formula
         {
             try
             {
-                bool val = false;
                 BasesCollection tmpB = new BasesCollection();
                 tmpB.parent = globalVariables.GselectedDbStructure;
                 tmpB.loadBases();
 
-                val = Validate(c, tmpB);
-                return val;
+                return Validate(c, tmpB);
             }
             catch (Exception Exc)
             {
@@ -1518,13 +1515,11 @@ namespace Formula
         {
             try
             {
-                bool val = false;
                 CansCollection tmpC = new CansCollection();
                 tmpC.parent = globalVariables.GselectedDbStructure;
                 tmpC.loadCans();
 
-                val = Validate(tmpC, b);
-                return val;
+                return Validate(tmpC, b);
 
             }
             catch (Exception Exc)
@@ -1537,7 +1532,6 @@ namespace Formula
         {
             try
             {
-                bool val = false;
                 CansCollection tmpC = new CansCollection();
                 tmpC.parent = globalVariables.GselectedDbStructure;
                 tmpC.loadCans();
@@ -1545,8 +1539,7 @@ namespace Formula
                 tmpB.parent = globalVariables.GselectedDbStructure;
                 tmpB.loadBases();
 
-                val = Validate(tmpC, tmpB);
-                return val;
+                return Validate(tmpC, tmpB);
             }
             catch (Exception Exc)
             {

@@ -411,8 +411,7 @@ namespace Formula
                     // Walks backwards because invalid items are removed while iterating.
                     for (int i = this.Count - 1; i >= 0; i--)
                     {
-                        bool validated = false;
-                        validated = this[i].Validate(pCans, pBases);
+                        bool validated = this[i].Validate(pCans, pBases);
                         if (!validated)
                         {
                             this[i].delete();
@@ -483,12 +482,10 @@ namespace Formula
         {
             try
             {
-            bool ris = false;
             // Bases are reloaded from the selected database structure before checking.
             BasesCollection b = globalVariables.GselectedDbStructure.bases;
             b.loadBases();
-            ris = validate(pRemuveIfFail, pCans, b);
-            return ris;
+            return validate(pRemuveIfFail, pCans, b);
             }
             catch (Exception e)
             {
@@ -505,12 +502,10 @@ namespace Formula
         {
             try
             {
-            bool ris = false;
             // Cans are reloaded from the selected database structure before checking.
             CansCollection c = globalVariables.GselectedDbStructure.cans;
             c.loadCans();
-            ris = validate(pRemuveIfFail, c, pBases);
-            return ris;
+            return validate(pRemuveIfFail, c, pBases);
             }
             catch (Exception e) { throw e; }
         }
@@ -524,13 +519,11 @@ namespace Formula
         {
             try
             {
-            bool ris = false;
             BasesCollection b = globalVariables.GselectedDbStructure.bases;
             b.loadBases();
             CansCollection c = globalVariables.GselectedDbStructure.cans;
             c.loadCans();
-            ris = validate(pRemuveIfFail, c, b);
-            return ris;
+            return validate(pRemuveIfFail, c, b);
             }
             catch (Exception e) { throw e; }
         }

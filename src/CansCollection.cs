@@ -90,12 +90,12 @@ namespace Formula
             WithNullDataReader dr = globalVariables.GdataAccess.restituisciDataReader(stSql);
             while (dr.Read())
             {
-                tempCan = new Can((long)dr.GetInt32(0), dr[1].ToString(), dr[2].ToString(),
+                tempCan = new Can(dr.GetInt32(0), dr[1].ToString(), dr[2].ToString(),
                                 dr[3].ToString(), dr.GetFloat(4), dr.GetFloat(5), dr.GetBoolean(6),
-                                dr.GetFloat(7), dr.GetBoolean(8), (long)dr.GetInt32(9), (long)dr.GetInt32(10),
+                                dr.GetFloat(7), dr.GetBoolean(8), dr.GetInt32(9), dr.GetInt32(10),
                                 dr.GetFloat(11), dr.GetFloat(12), dr.GetBoolean(13), dr.GetBoolean(14),
                                 dr.GetFloat(15), dr.GetBoolean(16), dr.GetBoolean(17), dr.GetFloat(18),
-                                dr.GetFloat(19), dr.GetFloat(20), dr.GetFloat(21), (long)dr.GetInt32(22), (long)dr.GetInt32(23));
+                                dr.GetFloat(19), dr.GetFloat(20), dr.GetFloat(21), dr.GetInt32(22), dr.GetInt32(23));
 
                 // Older databases have no 25th column, so reading index 24 throws. The catch adds
                 // the BarCode column, reopens the reader with the same query and reads one row, so

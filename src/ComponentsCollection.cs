@@ -213,7 +213,7 @@ namespace Formula
         {
             for (int i = this.Count - 1; i >= 0; i--)
             {
-                Component oComponent = (Component)this.Items[i];
+                Component oComponent = this.Items[i];
                 // Only items with pending edits are rolled back.
                 if (oComponent.isDirty)
                 {
@@ -255,7 +255,7 @@ namespace Formula
             // search() instead ignores case.
             for (int i = 0; i < this.Count; i++)
             {
-                Component componente = (Component)this.Items[i];
+                Component componente = this.Items[i];
                 if (componente.code == code)
                 {
                     return componente.ID;
@@ -386,7 +386,7 @@ namespace Formula
                     // Exact match on description. pPosition stays 0 when nothing matches.
                     if (this[i].description == pDesc)
                     {
-                        c = (Component)this[i];
+                        c = this[i];
                         pPosition = i;
                         i = this.Count;
                     }

@@ -782,10 +782,10 @@ namespace Formula
                         else _DoublePriceBases = true;
                         break ;
                     case "PRICEDESCRIPTION1":
-                        _PriceDescription1 = valCampo.ToString();
+                        _PriceDescription1 = valCampo;
                          break ;
                     case "PRICEDESCRIPTION2":
-                        _PriceDescription2 = valCampo.ToString();
+                        _PriceDescription2 = valCampo;
                         break;
 
                 }
@@ -809,8 +809,7 @@ namespace Formula
 
                 //Rimozione del codice dalla descrizione
 
-                int blankPos = -1;
-                blankPos = code.IndexOf(' ');
+                int blankPos = code.IndexOf(' ');
                 if (blankPos >= 0)
                 {
                     try

@@ -227,12 +227,12 @@ namespace Formula
                 if (File.Exists(_path + @"\Main.mdb"))
                     File.Delete (_path + @"\Main.mdb");
                 string[] paths = Directory.GetDirectories(_path);
-                foreach(string path in paths)
+                foreach(string dir in paths)
                 {
                     // Only folders that look like level folders are deleted, so other content in
                     // the destination root is kept.
-                    if (File.Exists(path + @"\Formulas.mdb") || File.Exists(path + @"\Key.mdb"))
-                        Directory.Delete(path, true);
+                    if (File.Exists(dir + @"\Formulas.mdb") || File.Exists(dir + @"\Key.mdb"))
+                        Directory.Delete(dir, true);
                 }
             }
             catch (DirectoryNotFoundException) { }
@@ -287,8 +287,8 @@ namespace Formula
                     // Intermediate levels get the SFi template folder and last levels get the
                     // nested SFi\SFi template. Copying without overwrite puts the empty Key.mdb or
                     // Formulas.mdb in place before the records below are saved into it.
-                    string pDirectorySF = _baseDirectory + (level is IntermediateLevel ? @"\SFi" : @"\SFi\SFi");
-                    Utilities.copyDirectory(pDirectorySF, pathDestination, false);  //false dice di non sovrascrivere
+                    string directorySF = _baseDirectory + (level is IntermediateLevel ? @"\SFi" : @"\SFi\SFi");
+                    Utilities.copyDirectory(directorySF, pathDestination, false);  //false dice di non sovrascrivere
                     // The SF row goes into the parent's database: level.save picks Main.mdb at the
                     // root and the parent level's Key.mdb below it.
                     level.save();
@@ -337,8 +337,8 @@ namespace Formula
                         // destination of C:\Out\SF3\SF12 becomes pPathDBoriginal + \SF3\SF12. This
                         // relies on _path having been set to the destination root at the start of
                         // saveAll.
-                        string pOriginalPath = pPathDBoriginal + pathDestination.Substring(path.Length);
-                        Utilities.copyDirectory(pOriginalPath, pathDestination, true);  // forza la sovrascrittura a true: prende da nativo.. quindi copio sempre
+                        string originalPath = pPathDBoriginal + pathDestination.Substring(path.Length);
+                        Utilities.copyDirectory(originalPath, pathDestination, true);  // forza la sovrascrittura a true: prende da nativo.. quindi copio sempre
                     }
 
                     // Only top-level levels, whose collection's parent is this structure, advance
@@ -376,7 +376,7 @@ namespace Formula
 
                     result = true;
                     string SQLString = "";
-                    string dummyString = "";
+                    string valoriRGB = "";
                     DataAccess da = new DataAccess();
                     da.setXLSPathWrite(pDestinationPath);
                     components.loadComponents();
@@ -387,11 +387,11 @@ namespace Formula
                         if (components[el].color >= 0)
                         {
                             System.Drawing.Color clr = Utilities.GetColorFromLong(components[el].color);
-                            dummyString = clr.R + "','";
-                            dummyString = dummyString + clr.G + "','";
-                            dummyString = dummyString + clr.B;
+                            valoriRGB = clr.R + "','";
+                            valoriRGB = valoriRGB + clr.G + "','";
+                            valoriRGB = valoriRGB + clr.B;
                             SQLString = "INSERT INTO [Colorants$] ([Code],[Description],[SpecificWeight(g/ml)], [R], [G], [B]) " +
-                                "VALUES ('" + components[el].code.Replace("'", "''") + "','" + components[el].description.Replace("'", "''") + "','" + components[el].sw + "','" + dummyString + "');";
+                                "VALUES ('" + components[el].code.Replace("'", "''") + "','" + components[el].description.Replace("'", "''") + "','" + components[el].sw + "','" + valoriRGB + "');";
                         }
                         else
                             // Scrittura su tabella colorants
@@ -729,8 +729,7 @@ namespace Formula
         /// <returns></returns>
         public int ScriviLastLevel(string pMainLevelDesc, string pSecondLevelDesc, LastLevel pLastLevel , string pDestinationPath)
         {
-            int maxConteggio = 0;
-            int sCount = 0;
+            int maxComponenti = 0;
             string qtaBase = "";
             
             if (eseguiWriteExcel == true)
@@ -739,8 +738,7 @@ namespace Formula
                 {
                     List<string> nomiCol = Utilities.RestituisciNomiColonne(pDestinationPath, "Formulas");
                     
-                    HERO_UnitText.E_UnitShowType oldshowUnit = HERO_UnitText.E_UnitShowType.NoUnit;
-                    oldshowUnit = globalVariables.GUnitOfFormula.UnitShowType;
+                    HERO_UnitText.E_UnitShowType oldshowUnit = globalVariables.GUnitOfFormula.UnitShowType;
                     // Units are hidden while quantities are formatted, so cells hold bare numbers.
                     // The previous display mode is restored only if the method reaches the end of
                     // the outer try.
@@ -762,7 +760,6 @@ namespace Formula
 
                     for (int i = 0; i < pLastLevel.formulas.Count; i++)
                     {
-                        maxConteggio ++ ;
                         OnWriteExcel(exc);
 
                         List<Component_Desc> arrayCompo = new List<Component_Desc>();
@@ -771,9 +768,9 @@ namespace Formula
                         // and quantity pairs, ending with a trailing ";". That is why the loop
                         // stops at Length - 1 and reads the even entries as IDs. For example,
                         // "5;1.25;9;0.5;" gives component 5 with 1.25 and component 9 with 0.5.
-                        string[] splitArray = formuladb.Split(new char[] { ';' });
+                        string[] splitArray = formuladb.Split(';');
                         string colonne = "";
-                        string colonne1 = "";
+                        string valori = "";
 
                         if (pLastLevel.formulas[i].key2 == "")
                             pLastLevel.formulas[i].key2 = "";
@@ -800,8 +797,8 @@ namespace Formula
                         }
                         
                         //Aggiorno la lunghezza massima di componenti
-                        if (arrayCompo.Count > sCount)
-                            sCount = arrayCompo.Count;
+                        if (arrayCompo.Count > maxComponenti)
+                            maxComponenti = arrayCompo.Count;
 
                         for (int s = 0; s < arrayCompo.Count; s++)
                         {
@@ -819,29 +816,27 @@ namespace Formula
                             {
                                 // The base quantity is divided by 1000 and labelled KG or LT, so
                                 // 2500 becomes "2.5 KG" for a base measured by weight.
-                                double dummyVal = pLastLevel.formulas[i].baseQuantity / 1000;
-                                qtaBase = (dummyVal).ToString() + " KG";
+                                qtaBase = (pLastLevel.formulas[i].baseQuantity / 1000).ToString() + " KG";
                             }
                             else
                             {
-                                double dummyVal = pLastLevel.formulas[i].baseQuantity / 1000;
-                                qtaBase = (dummyVal).ToString() + " LT";
+                                qtaBase = (pLastLevel.formulas[i].baseQuantity / 1000).ToString() + " LT";
                             }
-                            colonne1 = colonne1 + "','" + arrayCompo[s].CompDesc.Replace("'", "''") + "','" + quantitàLavoro;
+                            valori = valori + "','" + arrayCompo[s].CompDesc.Replace("'", "''") + "','" + quantitàLavoro;
                         }
 
                         Base bs = globalVariables.GselectedDbStructure.bases.ItemFromID(pLastLevel.formulas[i].baseId);
 
                         // This first statement is always replaced by the depth-specific one below.
                         // It would be used only if nSF were not 2, 3 or 4.
-                        SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1].ToString() + "],[" + nomiCol[0].ToString() + "],[" + globalVariables.GselectedDbStructure.config.key1.Replace("'", "''") + "],[" + globalVariables.GselectedDbStructure.config.key2.Replace("'", "''") + "],[" +
+                        SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1] + "],[" + nomiCol[0] + "],[" + globalVariables.GselectedDbStructure.config.key1.Replace("'", "''") + "],[" + globalVariables.GselectedDbStructure.config.key2.Replace("'", "''") + "],[" +
                         globalVariables.GselectedDbStructure.config.key3.Replace("'", "''") + "],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
-                        pLastLevel.code.Replace("'", "''") + "','" + pSecondLevelDesc.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" + pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + (bs != null ? bs.code.Replace("'", "''") : "") + "','" + qtaBase + colonne1 + "');";
+                        pLastLevel.code.Replace("'", "''") + "','" + pSecondLevelDesc.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" + pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + (bs != null ? bs.code.Replace("'", "''") : "") + "','" + qtaBase + valori + "');";
 
                         try
                         {
 
-                            string dummyString = "";
+                            string valoriRGB = "";
 
                             //  Se il colore della formula è diverso da "nessun colore" (-1)
 
@@ -849,11 +844,11 @@ namespace Formula
                         {
 
                             // Aggiungo la formazione della stringa di colore
-                            dummyString = dummyString + "','";
+                            valoriRGB = valoriRGB + "','";
                             System.Drawing.Color clr = Utilities.GetColorFromLong(pLastLevel.formulas[i].color);
-                            dummyString = dummyString + clr.R + "','";
-                            dummyString = dummyString + clr.G + "','";
-                            dummyString = dummyString + clr.B;
+                            valoriRGB = valoriRGB + clr.R + "','";
+                            valoriRGB = valoriRGB + clr.G + "','";
+                            valoriRGB = valoriRGB + clr.B;
 
                             // Aggiungo RGB alla SQL string
                             colonne = colonne + ", [R], [G], [B]";
@@ -861,28 +856,28 @@ namespace Formula
                         }
 
                          
-                            string strNote1 = "";
+                            string valoriNote = "";
 
                             // Note
                             if (pLastLevel.formulas[i].note1 != "")
                             {
                                 colonne = colonne + ", [Note1]";
-                                strNote1 = strNote1 + "','";
-                                strNote1 = strNote1 + pLastLevel.formulas[i].note1.Replace("'", "''");
+                                valoriNote = valoriNote + "','";
+                                valoriNote = valoriNote + pLastLevel.formulas[i].note1.Replace("'", "''");
                             }
 
                             if (pLastLevel.formulas[i].note2 != "")
                             {
                                 colonne = colonne + ", [Note2]";
-                                strNote1 = strNote1 + "','";
-                                strNote1 = strNote1 + pLastLevel.formulas[i].note2.Replace("'", "''");
+                                valoriNote = valoriNote + "','";
+                                valoriNote = valoriNote + pLastLevel.formulas[i].note2.Replace("'", "''");
                             }
 
                             if (pLastLevel.formulas[i].note3 != "")
                             {
                                 colonne = colonne + ", [Note3]";
-                                strNote1 = strNote1 + "','";
-                                strNote1 = strNote1 + pLastLevel.formulas[i].note3.Replace("'", "''");
+                                valoriNote = valoriNote + "','";
+                                valoriNote = valoriNote + pLastLevel.formulas[i].note3.Replace("'", "''");
                             }
 
                             config.load();
@@ -890,9 +885,9 @@ namespace Formula
                             {
                                 case 2:
 
-                                    SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[0].ToString() + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
+                                    SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[0] + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
                                     pLastLevel.code.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" +
-                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + colonne1 + dummyString + strNote1 + "');";
+                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + valori + valoriRGB + valoriNote + "');";
                                     break;
 
                                 case 3:
@@ -903,14 +898,14 @@ namespace Formula
                                         bs.code = "";
                                     }
 
-                                    SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1].ToString() + "],[" + nomiCol[0].ToString() + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
+                                    SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1] + "],[" + nomiCol[0] + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
                                     pLastLevel.code.Replace("'", "''") + "','" + pSecondLevelDesc.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" + pLastLevel.formulas[i].key3.Replace("'", "''") + "','" +
-                                    bs.code.Replace("'", "''") + "','" + qtaBase + colonne1 + dummyString + strNote1 + "');";
+                                    bs.code.Replace("'", "''") + "','" + qtaBase + valori + valoriRGB + valoriNote + "');";
                                     break;
                                 case 4:
-                                    SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1].ToString() + "],[" + nomiCol[0].ToString() + "],[" + nomiCol[2].ToString() + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
+                                    SQLString = "INSERT INTO [Formulas$] ([" + nomiCol[1] + "],[" + nomiCol[0] + "],[" + nomiCol[2] + "],[Key1],[Key2],[key3],[Base],[Base_Qty]" + colonne + ") VALUES ('" +
                                     pSecondLevelDesc.Replace("'", "''") + "','" + pMainLevelDesc.Replace("'", "''") + "','" + pLastLevel.code.Replace("'", "''") + "','" + pLastLevel.formulas[i].key1.Replace("'", "''") + "','" + pLastLevel.formulas[i].key2.Replace("'", "''") + "','" +
-                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + colonne1 + dummyString + strNote1 + "');";
+                                    pLastLevel.formulas[i].key3.Replace("'", "''") + "','" + bs.code.Replace("'", "''") + "','" + qtaBase + valori + valoriRGB + valoriNote + "');";
                                     break;
                             }
 
@@ -936,7 +931,7 @@ namespace Formula
             
             // The value returned is the largest colorant count among this level's formulas, which
             // the caller uses to size the columns.
-            return sCount;
+            return maxComponenti;
 
         }
 

@@ -1367,12 +1367,10 @@ namespace Formula
             BasesCollection myBaseColl;
             try
             {
-                bool retValue = false;
                 myBaseColl = new BasesCollection();
                 myBaseColl.parent = globalVariables.GselectedDbStructure;
                 myBaseColl.loadBases();
-                retValue = this.Validate(myBaseColl);
-                return retValue;
+                return this.Validate(myBaseColl);
             }
             catch (Exception errore) { throw errore; }
         }
@@ -1435,8 +1433,7 @@ namespace Formula
             {
                 this._formula = temp + this._formula;
             }
-            temp = this._formula;
-            return temp;
+            return this._formula;
         }
 
         /// <summary>
@@ -1469,7 +1466,7 @@ namespace Formula
 
         public long manageBases(string code, double quant,  float pSw, BasesCollection bases, double dblFactor)
         {
-            return manageBases(code, quant, pSw, bases, dblFactor, (long)(0));
+            return manageBases(code, quant, pSw, bases, dblFactor, 0);
         }
 
         /// <summary>

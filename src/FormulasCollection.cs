@@ -181,7 +181,7 @@ namespace Formula
             {
                 // Fields are read by column position, so the Formulas table must keep this order.
                 oFormula = new Formula(
-                    (long)oleDataReader.GetInt32(0),
+                    oleDataReader.GetInt32(0),
                     oleDataReader[1].ToString(),
                     oleDataReader[2].ToString(),
                     oleDataReader[3].ToString(),
@@ -195,7 +195,7 @@ namespace Formula
                     oleDataReader.GetInt32(11),
                     oleDataReader.GetInt32(12),
                     oleDataReader.GetInt32(13),
-                    (double)oleDataReader.GetFloat(14), //qta_dic
+                    oleDataReader.GetFloat(14), //qta_dic
                     oleDataReader.GetBoolean(15),
                     oleDataReader[16].ToString(),
                     oleDataReader.GetBoolean(17),
@@ -282,7 +282,7 @@ namespace Formula
         {
             for (int i = this.Count - 1; i >= 0; i--)
             {
-                Formula oFormula = (Formula)this.Items[i];
+                Formula oFormula = this.Items[i];
                 if (oFormula.isDirty)
                 {
                     oFormula.CancelEdit();
@@ -555,8 +555,7 @@ namespace Formula
                     // In this mode the method returns true regardless of failures.
                     for (int i = this.Count - 1; i >= 0; i--)
                     {
-                        bool OK = false;
-                        OK = this[i].Validate(pBases);
+                        bool OK = this[i].Validate(pBases);
                         if (!OK)
                         {
                             this[i].delete();  // ELIMINA DA DATABASE
@@ -598,14 +597,12 @@ namespace Formula
         {
             try
             {
-                bool OK = false;
                 // Bases are reloaded from the database on every call.
                 BasesCollection oBaseCol = new BasesCollection();
                 oBaseCol.parent = globalVariables.GselectedDbStructure;
                 oBaseCol.loadBases();
 
-                OK = validate(pRemoveIfFail, oBaseCol);
-                return OK;
+                return validate(pRemoveIfFail, oBaseCol);
             }
             catch (Exception err)
             {

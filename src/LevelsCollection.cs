@@ -334,7 +334,7 @@ namespace Formula
 
             while (oleDataReader.Read())   
             {
-                    long ID = (long)oleDataReader.GetInt32(0);
+                    long ID = oleDataReader.GetInt32(0);
                     string Code = oleDataReader[1].ToString();
                     string Description = oleDataReader[2].ToString();
                     string ExtCode = oleDataReader[3].ToString();

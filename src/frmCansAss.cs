@@ -57,7 +57,7 @@ namespace Formula
                 // Every root is walked. Only objects marked isDirty are written.
                 for (int i = 0; i < treeView1.Nodes.Count; i++)
                 {
-                    SaveCansAssNode((System.Windows.Forms.TreeNode)treeView1.Nodes[i]);
+                    SaveCansAssNode(treeView1.Nodes[i]);
                 }
             }
             catch (System.Exception ee)
@@ -228,12 +228,10 @@ namespace Formula
                 }
 
                 //'*Insert types on treeView
-                TreeNode l_parentTreeNode = new TreeNode();
-                l_parentTreeNode.Text = "MAIN";
                 // The first levels are loaded once, on first use, and reused on later Process
                 // runs.
                 if (globalVariables.GselectedDbStructure.firstLevels.Count == 0) globalVariables.GselectedDbStructure.firstLevels.load();
-                l_parentTreeNode = ManageTreeViewForm.ManageCansAss(treeView1, globalVariables.GselectedDbStructure.firstLevels, l_lstGroupBy,
+                ManageTreeViewForm.ManageCansAss(treeView1, globalVariables.GselectedDbStructure.firstLevels, l_lstGroupBy,
                     l_lstGroupByCans, 0, null);
             }
             catch (System.Exception ee)
@@ -327,7 +325,7 @@ namespace Formula
                     // children are walked.
                     for (int i = 0; i < pTreeNode.Nodes.Count; i++)
                     {
-                        SaveCansAssNode((System.Windows.Forms.TreeNode)pTreeNode.Nodes[i]);
+                        SaveCansAssNode(pTreeNode.Nodes[i]);
                     }
                 }
             }
@@ -539,10 +537,10 @@ namespace Formula
                     // Can and base IDs are resolved from the node text: the leaf shows the can and
                     // its parent shows the base. A rename in the tree text changes which IDs are
                     // found.
-                    int l_cans = globalVariables.GselectedDbStructure.cans.search(pTreeNode.Text);
-                    l_cansAss.canID = globalVariables.GselectedDbStructure.cans[l_cans].ID;
-                    int l_base = globalVariables.GselectedDbStructure.bases.search(pTreeNode.Parent.Text);
-                    l_cansAss.baseID = globalVariables.GselectedDbStructure.bases[l_base].ID;
+                    int l_canIndex = globalVariables.GselectedDbStructure.cans.search(pTreeNode.Text);
+                    l_cansAss.canID = globalVariables.GselectedDbStructure.cans[l_canIndex].ID;
+                    int l_baseIndex = globalVariables.GselectedDbStructure.bases.search(pTreeNode.Parent.Text);
+                    l_cansAss.baseID = globalVariables.GselectedDbStructure.bases[l_baseIndex].ID;
                     l_cansAss.price = (float)utPrice.Number;
                     l_cansAss.cost = (float)utCost.Number;
                     // The selection priority is stored in the flags field. Its box has a minimum
@@ -589,10 +587,10 @@ namespace Formula
                     // Unsaved edits are kept; only a clean link is read again from the database.
                     if (!l_cansAss.isDirty)
                         l_cansAss.load(l_cansAss.canID, l_cansAss.baseID);
-                    int l_cans = globalVariables.GselectedDbStructure.cans.search(pTreeNode.Text);
-                    l_cansAss.canID = globalVariables.GselectedDbStructure.cans[l_cans].ID;
-                    int l_base = globalVariables.GselectedDbStructure.bases.search(pTreeNode.Parent.Text);
-                    l_cansAss.baseID = globalVariables.GselectedDbStructure.bases[l_base].ID;
+                    int l_canIndex = globalVariables.GselectedDbStructure.cans.search(pTreeNode.Text);
+                    l_cansAss.canID = globalVariables.GselectedDbStructure.cans[l_canIndex].ID;
+                    int l_baseIndex = globalVariables.GselectedDbStructure.bases.search(pTreeNode.Parent.Text);
+                    l_cansAss.baseID = globalVariables.GselectedDbStructure.bases[l_baseIndex].ID;
                     utPrice.Number = l_cansAss.price;
                     utCost.Number = l_cansAss.cost;
                     utPriority.Number = l_cansAss.flags;
