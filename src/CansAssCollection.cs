@@ -377,7 +377,7 @@ namespace Formula
         /// With pDeleteFromDB the overridable RemoveItem of this class is called; otherwise only
         /// the base list removal runs.
         /// </summary>
-        new public void RemoveItem(int index, bool pDeleteFromDB)
+        public void RemoveItem(int index, bool pDeleteFromDB)
         {
            
             if (pDeleteFromDB)

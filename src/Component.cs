@@ -512,29 +512,28 @@ namespace Formula
 							
 							// The WHERE clause uses the ID captured at BeginEdit, not the current
 							// one, so an edited ID is written into the row found by the old ID.
-							sql = string.Concat(new object[] {
-								"UPDATE Components SET  [ID]=", _ID, ", [Code]='", 
-								_code.Replace("'","''"), "', [Description]='", 
-								_description.Replace("'","''"), "', [Ext_Code]='", 
-								_extCode.Replace("'","''"), "', [SW]=", 
-								_sw.ToString(_nfi), ", [Color]=", 
-								_color, ", [Cost]=", 
-								_cost.ToString(_nfi), ", [Cost_byWeight]=", 
-								_costByWeight, ", [Price]=", 
-								_price.ToString(_nfi), ", [Price_byWeight]=", 
-								_priceByWeight, ", [Unit_ID]=", 
-								_unitId, ", [Kind]=", 
-								_kind, ", [Note1]='", 
-								_note1.Replace("'","''"), "', [Note2]='", 
-								_note2.Replace("'","''"), "', [Note3]='", 
-								_note3.Replace("'","''"), "', [SF1]=", 
-								_sf1, ", [SF2]=", 
-								_sf2, ", [SF3]=", 
-								_sf3, ", [Users]=", 
-								_users.ToString(), ", [Flags]=", 
-								_flags.ToString(), ", [BarCode]='", 
-								_barcode.Replace("'","''"), "' WHERE [ID]=", 
-								_IDOriginal});
+							sql = "UPDATE Components SET  [ID]=" + _ID + ", [Code]='" + 
+								_code.Replace("'","''") + "', [Description]='" + 
+								_description.Replace("'","''") + "', [Ext_Code]='" + 
+								_extCode.Replace("'","''") + "', [SW]=" + 
+								_sw.ToString(_nfi) + ", [Color]=" + 
+								_color + ", [Cost]=" + 
+								_cost.ToString(_nfi) + ", [Cost_byWeight]=" + 
+								_costByWeight + ", [Price]=" + 
+								_price.ToString(_nfi) + ", [Price_byWeight]=" + 
+								_priceByWeight + ", [Unit_ID]=" + 
+								_unitId + ", [Kind]=" + 
+								_kind + ", [Note1]='" + 
+								_note1.Replace("'","''") + "', [Note2]='" + 
+								_note2.Replace("'","''") + "', [Note3]='" + 
+								_note3.Replace("'","''") + "', [SF1]=" + 
+								_sf1 + ", [SF2]=" + 
+								_sf2 + ", [SF3]=" + 
+								_sf3 + ", [Users]=" + 
+								_users.ToString() + ", [Flags]=" + 
+								_flags.ToString() + ", [BarCode]='" + 
+								_barcode.Replace("'","''") + "' WHERE [ID]=" + 
+								_IDOriginal;
 						}
 						globalVariables.GdataAccess.setDbPath(path);
 						globalVariables.GdataAccess.eseguiNonQuery(sql);
