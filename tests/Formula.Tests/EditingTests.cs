@@ -28,7 +28,6 @@ namespace Formula.Tests
             return r.Trim();
         }
 
-        // J6
         [Fact]
         public void LevelsAreClonedCopiedPastedMovedAndDeleted()
         {
@@ -176,7 +175,6 @@ namespace Formula.Tests
             Assert.Equal("K1=1;10.5;2;3; K2=2;7;", Formulas((LastLevel)a.nextLevels[a.nextLevels.search("L")]));
         }
 
-        // J7
         [Fact]
         public void ColorantsAndBasesAreMaintainedThroughTheLevels()
         {
@@ -252,7 +250,6 @@ namespace Formula.Tests
             Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { A(s).cansAss.Count, a2.cansAss.Count, last.cansAss.Count, last.formulas.Count });
         }
 
-        // J8
         [Fact]
         public void FormulaDetailIsReadInMlAndGAndWrittenBack()
         {
@@ -344,7 +341,6 @@ namespace Formula.Tests
             Assert.Equal(new long[] { 1, 1, 2, 11 }, new[] { last.cansAss[0].canID, last.cansAss[1].canID, last.cansAss[2].canID, last.cansAss[3].canID });
         }
 
-        // J9
         [Fact]
         public void APlugInOverwritesFormulasOnlyWhenAskedAndTouchesALevelOnce()
         {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Formula.Tests
 {
     /// <summary>
-    /// J10 export to the standard workbook and J11 units.
+    /// Export to the standard workbook and units.
     /// </summary>
     public class ExportTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Formula.Tests
 {
     /// <summary>
-    /// Diagnostics (J12), merging (J13), the advanced-search database (J14) and empty levels (J15).
+    /// Diagnostics, merging, the advanced-search database and empty levels.
     /// </summary>
     public class UtilitiesTests
     {
