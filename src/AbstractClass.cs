@@ -427,8 +427,8 @@ namespace Formula
                     int skipQuantity = 0;
                     for (int j = 0; j < comp.Length - 1;j++ )
                     {
-                        // When the id matches, skipQuantity is raised so the next element (its quantity)
-                        // is dropped too; any other element is copied through unchanged.
+                        // When the id matches, skipQuantity is raised so the next element (its
+                        // quantity) is dropped too; any other element is copied through unchanged.
                         if (j % 2 == 0 && comp[j] == pComp_ID.ToString())
                             skipQuantity++;
                         else if (skipQuantity > 0)

@@ -1564,8 +1564,8 @@ namespace Formula
                string mySql = "";
                //CALCOLO IL NOME DELLA TABELLA DA SELEZIONARE        
                int myIndexTable = 0;
-               // An integer division: 1 to 2499 go to
-               // table ID1, 2500 to 4999 go to ID2, and 5000 goes to ID3.
+               // An integer division: 1 to 2499 go to table ID1, 2500 to 4999 go to ID2, and
+               // 5000 goes to ID3.
                myIndexTable = pkeyIndex / 2500 + 1;
                //SE IL NOME DELLA TABELLA NON E' PRESENTE ALL'INTERNO DELLA LISTA,
                //LA AGGIUNGO E LA CREO   CREO LA TABELLA, SE NON ESISTE         
